@@ -1,0 +1,19 @@
+namespace SymeVex.Interfaces
+{
+    public interface IConversionService
+    {
+        double ConvertDistance(string from, string to, double value);
+
+        double ConvertVolume(string from, string to, double value);
+
+        double ConvertDensity(string from, string to, double value);
+
+        double ConvertMass(string from, string to, double value, string bushelUnit, double bushelValue);
+
+        double MassToPounds(string from, double value, string bushelUnit, double bushelValue);
+
+        double MassFromPounds(string to, double value, string bushelUnit, double bushelValue);
+
+
+    }
+}

@@ -1,0 +1,38 @@
+using SymeVex.Models;
+using Telerik.XamarinForms.DataGrid;
+using Xamarin.Forms;
+
+namespace SymeVex.DataGridControl
+{
+    public class MyCellCellStyleSelector : DataGridStyleSelector
+
+    {
+        public DataGridTextCellStyle Bold { get; set; }
+
+        public DataGridTextCellStyle NormalStyle { get; set; }
+
+        public override DataGridStyle SelectStyle(object item, BindableObject container)
+        {
+            DataGridCellInfo dataGridCellInfo = (item as DataGridCellInfo);
+
+            if (dataGridCellInfo != null)
+            {
+                var dataController = dataGridCellInfo.Item as NotificationGridData;
+                if (dataController != null)
+                {
+                    if (!dataController.IsRead)
+                    {
+                        return Bold;
+                    }
+                    else
+                    {
+                        return NormalStyle;
+                    }
+                }
+            }
+
+            return NormalStyle;
+        }
+    }
+
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using SymeVex.Models;
+
+namespace SymeVex.Interfaces
+{
+    public interface ISiteService
+    {
+        Task<List<Site>> GetSites();
+    }
+}

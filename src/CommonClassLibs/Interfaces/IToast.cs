@@ -1,0 +1,7 @@
+namespace SymeVex.Interfaces
+{
+    public interface IToast
+    {
+        void MakeToast(string message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SymeVex.Services.Interfaces
+{
+    public interface INotificationActionService
+    {
+        void TriggerAction (string action);
+    }
+}

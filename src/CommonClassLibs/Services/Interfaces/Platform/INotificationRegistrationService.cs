@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace SymeVex.Services.Interfaces
+{
+    public interface INotificationRegistrationService
+    {
+        Task DeregisterDeviceAsync();
+        Task RegisterDeviceAsync(params string[] tags);
+        Task RefreshRegistrationAsync();
+    }
+}
