@@ -3,7 +3,6 @@ using SymeVex.Models;
 using SymeVex.ViewModels;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.NumericInput;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,6 @@
-using SymeVex.Actions;
 using SymeVex.Interfaces;
 using SymeVex.Models;
 using SymeVex.Services.Shared;
-using SymeVex.Support;
 using SymeVex.Views;
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Browser;

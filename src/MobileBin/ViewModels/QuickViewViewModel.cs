@@ -373,7 +373,7 @@ namespace SymeVex.ViewModels
                 vg.CardSettings.HudDisplayValue = "Percent Full";
                 vg.CardSettings.MetricUnit = false;
                 vg.SelectedChartItem = vg.ChartTypePickList[0];
-                vg.SelectedConsumptionChartItem = (vg.ChartTypePickList
+                vg.SelectedConsumptionChartItem = (vg.ConsumptionChartTypePickList
                     .FirstOrDefault(a => a.Name == (App.CurrentAccount.ConsumptionCalculationType)));
 
                 if (QuickViewCardSettings != null && QuickViewCardSettings.Count != 0)

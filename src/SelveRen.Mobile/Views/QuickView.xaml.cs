@@ -1,4 +1,3 @@
-using SymeVex.Controls;
 using SymeVex.Converters.QuickView;
 using SymeVex.Interfaces;
 using SymeVex.Models;
@@ -28,6 +27,7 @@ namespace SymeVex.Views
         public QuickView()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(vesselGroupsBySitesLayout, CreateSiteTemplate());
             BindingContext = ViewModel = new QuickViewViewModel();
             Analytics.TrackEvent("QuickView event");
             _readingService = DependencyService.Get<IReadingService>();
@@ -49,6 +49,7 @@ namespace SymeVex.Views
 
         protected override void OnDisappearing()
         {
+            base.OnDisappearing();
             MessagingCenter.Unsubscribe<App>(this, "RefreshQuickView");
         }
 
@@ -309,7 +310,7 @@ namespace SymeVex.Views
             if (int.TryParse(userNotificationCount.ToString(), out int ujserNotificationCount))
                 App.UserNotificationCount = ujserNotificationCount;
 
-            DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems.First(), $"{App.UserNotificationCount}", Color.Red, Color.White);
+            DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems[1], $"{App.UserNotificationCount}", Color.Red, Color.White);
         }
 
         /////////////////////////////////////////////////////////////////////////////////////////////////////////

@@ -1,4 +1,3 @@
-using SymeVex.Resources;
 using SymeVex.ViewModels;
 using Telerik.XamarinForms.DataVisualization.Gauges;
 using Xamarin.Forms;
@@ -16,6 +15,8 @@ namespace SymeVex.Views
                 internal sealed partial class VesselCardTemplate
                 {
                     private static readonly Color CriticalColor = Color.FromHex("#C02A2A");
+                    internal object[] parentValues;
+                    internal QuickView root;
 
                     internal object LoadDataTemplate()
                     {
@@ -268,11 +269,11 @@ namespace SymeVex.Views
 
                         var criticalRange = new GaugeRange();
                         criticalRange.SetValue(GaugeRangeBase.FromProperty, 0d);
-                        criticalRange.SetBinding(GaugeRangeBase.ToProperty, "CriticalPoint");
+                        criticalRange.SetBinding(GaugeRangeBase.ToProperty, "LowLevelCriticalPointPercent");
                         criticalRange.SetValue(GaugeRange.ColorProperty, Color.OrangeRed);
 
                         var normalRange = new GaugeRange();
-                        normalRange.SetBinding(GaugeRangeBase.FromProperty, "LowPoint");
+                        normalRange.SetBinding(GaugeRangeBase.FromProperty, "LowLevelLowPointPercent");
                         normalRange.SetValue(GaugeRangeBase.ToProperty, 100d);
                         normalRange.SetValue(GaugeRange.ColorProperty, Color.Green);
 
@@ -282,7 +283,7 @@ namespace SymeVex.Views
                             EndThickness = 5d
                         };
                         tankRanges.Ranges.Add(criticalRange);
-                        tankRanges.Ranges.Add(CreateRange(Color.Yellow, "CriticalPoint", "LowPoint"));
+                        tankRanges.Ranges.Add(CreateRange(Color.Yellow, "LowLevelCriticalPointPercent", "LowLevelLowPointPercent"));
                         tankRanges.Ranges.Add(normalRange);
 
                         var tankGauge = new RadRadialGauge

@@ -6,25 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SymeVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickView : ContentPage
     {
-        public QuickView()
-        {
-            InitializeComponent();
-
-            BindingContext = new QuickViewModel(Navigation);
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-
-            var vm = this.BindingContext as QuickViewModel;
-
-            vm.UnRegisterEvents();
-        }
-
         #region UI
         private DataTemplate LoadDataTemplate(object item, BindableObject container)
         {
@@ -107,7 +90,7 @@ namespace SymeVex.Views
                         gauge,
                         nameLabel,
                         new Label() {
-                            Style = (Style)Resources["LabelValue"],
+                            Style = (Style)GetStaticResource("LabelValue"),
                             Text = "Degree °F",
                             FontSize = 10
                         }
@@ -119,6 +102,17 @@ namespace SymeVex.Views
 
             return data;
         } 
+
+        private sealed class TempCableSensorTemplate
+        {
+            internal object[] parentValues;
+            internal QuickView root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.LoadDataTemplate(null, null).CreateContent();
+            }
+        }
         #endregion
     }
 }

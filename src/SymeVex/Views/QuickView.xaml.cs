@@ -50,6 +50,11 @@ namespace SymeVex.Views
             });
         }
 
+        private DataTemplate CreateGroupTemplate()
+        {
+            return new DataTemplate(LoadGroupCard);
+        }
+
         private object GetStaticResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))

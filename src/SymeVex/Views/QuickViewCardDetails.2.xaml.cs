@@ -1,4 +1,3 @@
-using SymeVex.ViewModels.QuickView;
 using System;
 using Telerik.XamarinForms.Chart;
 using Telerik.XamarinForms.Primitives;
@@ -8,21 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SymeVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickViewCardDetails : ContentPage
     {
-        public QuickViewCardDetails()
-        {
-            InitializeComponent();
-        }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         private object CreateCardView()
         {
             var card = new Frame
@@ -100,7 +86,7 @@ namespace SymeVex.Views
                 Content = readingsLayout
             });
 
-            var expander = new RadExpander { StyleId = "expander" };
+            var expander = new RadExpander { StyleId = "expander", HeaderText = "Chart" };
             nameScope.RegisterName("expander", expander);
             expander.PropertyChanged += GetChartData;
             expander.Header = new ExpanderHeader

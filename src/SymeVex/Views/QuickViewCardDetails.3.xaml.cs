@@ -1,4 +1,3 @@
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SymeVex.ViewModels;
@@ -8,13 +7,8 @@ using Telerik.XamarinForms.DataVisualization.Gauges;
 
 namespace SymeVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickViewCardDetails : ContentPage
     {
-        public QuickViewCardDetails()
-        {
-            InitializeComponent();
-        }
 
         private object FindResource(string key)
         {
@@ -27,6 +21,11 @@ namespace SymeVex.Views
                 return value;
             }
             return null;
+        }
+
+        private object CreateNodeView()
+        {
+            return CreateReadingGaugeTemplate().CreateContent();
         }
 
         private DataTemplate CreateReadingGaugeTemplate()

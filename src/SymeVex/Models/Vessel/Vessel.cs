@@ -1,5 +1,4 @@
 using SymeVex.Models.QuickView;
-using SymeVex.ViewModels.QuickView;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
-using SymeVex.Models.Setting.Setpoint;
-using SymeVex.ViewModels.NewEdit;
-using SymeVex.Views.Setting;
-using SymeVex.Models.VelocityIntervals;
-using Xamarin.CommunityToolkit.Helpers;
 
 namespace SymeVex.Models.Vessel
 {

@@ -216,7 +216,7 @@ namespace SymeVex.Services.Shared
             return value;
         }
 
-        public double ConvertMass(string from, string to, double value, string bushelUnit, double bushelValue)
+        public double ConvertMass(string from, string to, double value, string bushelUnit = null, double bushelValue = 0)
         {
             if (from == to)
             {

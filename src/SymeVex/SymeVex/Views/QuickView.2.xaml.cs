@@ -1,7 +1,4 @@
 using System;
-using SymeVex.Constants;
-using SymeVex.Extensions;
-using SymeVex.Helpers;
 using SymeVex.Models;
 using Telerik.XamarinForms.Chart;
 using Telerik.XamarinForms.Primitives;
@@ -10,27 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SymeVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickView : ContentPage
     {
-        public QuickView()
-        {
-            InitializeComponent();
-        }
-        [Obsolete]
-        protected override async void OnAppearing()
-        {
-            base.OnAppearing();
-            currentDevice = Navigation.NavigationStack[0] as DevicesView;
-        }
-        private DevicesView currentDevice;
-
-        private async void SinglePushReadingClick(object sender, EventArgs e)
-        {
-            if (Helpers.CheckNetwork.IsOnline)
-                await TakeSinglePushReading(Token.PersonKey, DeviceDetails.VesselID.ToString());
-        }
-
         private object LookupResource(string key)
         {
             if (Resources.TryGetValue(key, out var value))
@@ -184,6 +162,15 @@ namespace SymeVex.Views
 
             card.Content = cardContent;
             return card;
+        }
+
+        private object LoadVesselTile()
+        {
+            return new OuterItemTemplate.InnerItemTemplate.VesselCardTemplate
+            {
+                root = this,
+                parentValues = new object[] { this }
+            }.LoadDataTemplate();
         }
 
         private StackLayout CreateCardHeader()

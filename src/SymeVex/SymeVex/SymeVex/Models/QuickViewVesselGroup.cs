@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using SymeVex.Models.QuickView;
-using SymeVex.Translations;
 using SymeVex.ViewModels;
 
 namespace SymeVex.Models

@@ -8,7 +8,6 @@ using SymeVex.Interfaces;
 using SymeVex.Models.QuickView;
 using SymeVex.Models.Vessel;
 using SymeVex.ViewModels;
-using SymeVex.Views.QuickView;
 using Xamarin.Forms;
 
 namespace SymeVex.Models

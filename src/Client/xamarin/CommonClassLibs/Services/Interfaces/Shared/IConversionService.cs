@@ -8,7 +8,7 @@ namespace SymeVex.Interfaces
 
         double ConvertDensity(string from, string to, double value);
 
-        double ConvertMass(string from, string to, double value, string bushelUnit, double bushelValue);
+        double ConvertMass(string from, string to, double value, string bushelUnit = null, double bushelValue = 0);
 
         double MassToPounds(string from, double value, string bushelUnit, double bushelValue);
 

@@ -1,0 +1,7 @@
+namespace FontAwesome
+{
+    public static class FontAwesomeSolid
+    {
+        public const string RightFromBracket = "\uf2f5";
+    }
+}

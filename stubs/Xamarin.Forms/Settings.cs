@@ -1,0 +1,44 @@
+// Stand-in for Plugin.Settings (Xam.Plugins.Settings): CrossSettings.Current keeps values in memory.
+using System.Collections.Generic;
+using Plugin.Settings.Abstractions;
+
+namespace Plugin.Settings.Abstractions
+{
+    public interface ISettings
+    {
+        string GetValueOrDefault(string key, string defaultValue, string fileName = null);
+        bool AddOrUpdateValue(string key, string value, string fileName = null);
+        void Remove(string key, string fileName = null);
+        bool Contains(string key, string fileName = null);
+        void Clear(string fileName = null);
+    }
+}
+
+namespace Plugin.Settings
+{
+    public static class CrossSettings
+    {
+        public static ISettings Current { get; } = new InMemorySettings();
+
+        sealed class InMemorySettings : ISettings
+        {
+            readonly object gate = new object();
+            readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+            public string GetValueOrDefault(string key, string defaultValue, string fileName = null)
+            {
+                lock (gate) return values.TryGetValue(key, out var v) ? v : defaultValue;
+            }
+
+            public bool AddOrUpdateValue(string key, string value, string fileName = null)
+            {
+                lock (gate) values[key] = value;
+                return true;
+            }
+
+            public void Remove(string key, string fileName = null) { lock (gate) values.Remove(key); }
+            public bool Contains(string key, string fileName = null) { lock (gate) return values.ContainsKey(key); }
+            public void Clear(string fileName = null) { lock (gate) values.Clear(); }
+        }
+    }
+}
