@@ -1,4 +1,4 @@
-// Stand-in for the phone head's start-up (the Android MainActivity): starts the stand-in platform and the app.
+// Stand-in for the phone: the phone head's start-up (the Android MainActivity) — starts the stand-in platform and the app.
 using System;
 using IdentityModel.OidcClient.Browser;
 using SymeVex;

@@ -89,25 +89,28 @@ namespace SymeVex.Platform
                 Taps.Add(new Target { Names = names.Where(n => !string.IsNullOrEmpty(n)).ToArray(), Act = () => captured.Activate() });
             }
             var root = new Node();
+            // The navigation bar's own view: shown when it holds more than the title (e.g. a "Go Back" button).
+            View titleView = NavigationPage.GetTitleView(Page);
+            if (titleView != null && (titleView.IsVisible && !(titleView is Label) || !string.IsNullOrEmpty(Page.Title)))
+                Walk(titleView, root);
             foreach (Element child in Page.LogicalChildren)
-                Walk(child, root);
+                if (child != titleView) Walk(child, root);
             Flatten(root, 0);
         }
 
-        // The tree of shown lines; containers that hold several shown branches indent their children.
+        // The tree of shown lines; a line's children, and the content of a card (Frame, RadBorder), are indented.
         private sealed class Node
         {
             public string Text;
+            public bool Card;
             public List<Node> Children = new List<Node>();
-            public bool Empty => Text == null && Children.All(c => c.Empty);
         }
 
         private void Flatten(Node node, int level)
         {
             if (node.Text != null) lines.Add((level, node.Text));
-            var shown = node.Children.Where(c => !c.Empty).ToList();
-            int childLevel = node.Text != null || shown.Count > 1 ? level + 1 : level;
-            foreach (Node child in shown) Flatten(child, childLevel);
+            int childLevel = node.Text != null || node.Card ? level + 1 : level;
+            foreach (Node child in node.Children) Flatten(child, childLevel);
         }
 
         private Node Add(Node parent, string text)
@@ -130,16 +133,17 @@ namespace SymeVex.Platform
                     if (!string.IsNullOrWhiteSpace(label.Text))
                     {
                         Add(parent, OneLine(label.Text));
-                        AddTapTarget(label, label.Text);
+                        AddTapTarget(label, OneLine(label.Text));
                     }
                     return;
                 case Button button:
                     {
-                        string name = !string.IsNullOrEmpty(button.Text) ? button.Text : button.StyleId ?? GlyphName(button.ImageSource) ?? "button";
-                        Add(parent, "[" + OneLine(name) + "]" + (button.IsEnabled ? "" : " (disabled)"));
+                        var names = new[] { OneLine(button.Text), button.StyleId }.Where(n => !string.IsNullOrWhiteSpace(n)).ToArray();
+                        if (names.Length == 0 && GlyphName(button.ImageSource) != null) names = new[] { GlyphName(button.ImageSource) };
+                        Add(parent, "[" + (names.FirstOrDefault() ?? "button") + "]" + (button.IsEnabled ? "" : " (disabled)"));
                         Taps.Add(new Target
                         {
-                            Names = new[] { button.Text, button.StyleId, GlyphName(button.ImageSource) }.Where(n => !string.IsNullOrEmpty(n)).ToArray(),
+                            Names = names,
                             Act = () => button.SendClicked(),
                             Element = button
                         });
@@ -216,6 +220,7 @@ namespace SymeVex.Platform
             if (element is View view && OwnTap(view) != null && !string.IsNullOrEmpty(view.StyleId))
                 AddTapTarget(view, view.StyleId);
             Node group = Add(parent, null);
+            group.Card = element is Frame || element is RadBorder;
             foreach (Element child in element.LogicalChildren)
                 Walk(child, group);
         }
@@ -224,8 +229,13 @@ namespace SymeVex.Platform
         {
             Pickers.Add(picker);
             if (picker.IsFocused) OpenPickers.Add(picker);
-            var items = picker.Items.Select((item, i) => i == picker.SelectedIndex ? "*" + item + "*" : item);
-            Add(parent, "picker #" + Pickers.Count + Named(picker) + " \"" + picker.Title + "\"" + (picker.IsFocused ? " (open)" : "") + ": " + string.Join(" | ", items));
+            // A closed picker with a long list shows its first items and its selection; an open one shows them all.
+            const int Shown = 10;
+            var items = picker.Items.Select((item, i) => i == picker.SelectedIndex ? "*" + item + "*" : item).ToList();
+            string list = picker.IsFocused || items.Count <= Shown + 2 ? string.Join(" | ", items)
+                : string.Join(" | ", items.Take(Shown)) + " | ... (" + items.Count + " items)"
+                  + (picker.SelectedIndex >= Shown ? "; selected: " + picker.Items[picker.SelectedIndex] : "");
+            Add(parent, "picker #" + Pickers.Count + Named(picker) + " \"" + picker.Title + "\"" + (picker.IsFocused ? " (open)" : "") + ": " + list);
         }
 
         // An open picker (a dialog on the phone) shows even when the picker itself is hidden.
@@ -309,18 +319,20 @@ namespace SymeVex.Platform
             }
         }
 
-        public static string OneLine(string text) => string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()));
+        // One line, with icon-font glyphs (private-use characters) written as their names.
+        public static string OneLine(string text)
+        {
+            text = string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()));
+            if (!text.Any(c => c >= '\ue000' && c <= '\uf8ff')) return text;
+            return string.Concat(text.Select(c => c >= '\ue000' && c <= '\uf8ff' ? GlyphName(c.ToString()) : c.ToString()));
+        }
 
         private static string TitleOf(Page page)
         {
             if (!string.IsNullOrEmpty(page.Title)) return page.Title;
-            MethodInfo getTitleView = typeof(NavigationPage).GetMethod("GetTitleView", BindingFlags.Public | BindingFlags.Static);
-            if (getTitleView != null)
-            {
-                var texts = new List<string>();
-                Collect(getTitleView.Invoke(null, new object[] { page }) as Element, texts);
-                if (texts.Count > 0) return string.Join(" ", texts);
-            }
+            var texts = new List<string>();
+            Collect(NavigationPage.GetTitleView(page), texts);
+            if (texts.Count > 0) return string.Join(" ", texts);
             for (Element e = page.Parent; e != null; e = e.Parent)
                 if (e is Page p && !(e is TabbedPage) && !string.IsNullOrEmpty(p.Title)) return p.Title;
             return null;
@@ -345,14 +357,17 @@ namespace SymeVex.Platform
         {
             ["\uf381"] = "cloud-download", ["\uf0f3"] = "bell", ["\uf2f5"] = "sign-out", ["\uf124"] = "location-arrow",
             ["\uf200"] = "chart-pie", ["\uf06a"] = "exclamation-circle", ["\uf01e"] = "redo", ["\uf883"] = "sort",
-            ["\uf57d"] = "globe", ["\uf2bd"] = "user-circle", ["\uf4fe"] = "user-cog", ["\uf044"] = "edit",
+            ["\uf57d"] = "globe", ["\uf054"] = "chevron-right", ["\uf2bd"] = "user-circle", ["\uf4fe"] = "user-cog", ["\uf044"] = "edit",
         };
 
         public static string GlyphName(ImageSource source)
         {
             if (!(source is FontImageSource font) || string.IsNullOrEmpty(font.Glyph)) return null;
-            return Glyphs.TryGetValue(font.Glyph, out string name) ? name : "icon-" + string.Join("", font.Glyph.Select(c => ((int)c).ToString("x")));
+            return GlyphName(font.Glyph);
         }
+
+        private static string GlyphName(string glyph)
+            => Glyphs.TryGetValue(glyph, out string name) ? name : "icon-" + string.Join("", glyph.Select(c => ((int)c).ToString("x")));
 
         // The names of the methods subscribed to a field-like event (e.g. a toolbar item's Clicked → "NotificationClick").
         public static IEnumerable<string> HandlerNames(object target, string eventName)

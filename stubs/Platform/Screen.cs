@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using SymeVex.Services.Interfaces;
@@ -302,8 +303,17 @@ namespace SymeVex.Platform
             {
                 case "tap":
                     {
-                        PageText.Target target = Find(page.Taps, t => t.Names, arg);
-                        if (target == null) return "nothing to tap named '" + arg + "'";
+                        // "tap <name> #k" picks the k-th of several controls with the same name.
+                        int nth = 1;
+                        Match m = Regex.Match(arg, @"^(.*\S)\s+#(\d+)$");
+                        if (m.Success)
+                        {
+                            arg = m.Groups[1].Value;
+                            nth = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
+                        }
+                        List<PageText.Target> found = Matches(page.Taps, t => t.Names, arg);
+                        if (found.Count < nth) return "nothing to tap named '" + arg + "'" + (nth > 1 ? " #" + nth + " (" + found.Count + " found)" : "");
+                        PageText.Target target = found[nth - 1];
                         if (target.Element != null && !target.Element.IsEnabled) return "'" + arg + "' is disabled";
                         target.Act();
                         return null;
@@ -448,12 +458,15 @@ namespace SymeVex.Platform
 
         // Exact (case-insensitive) match on any name first, then a name containing the text.
         private static T Find<T>(IEnumerable<T> items, Func<T, IEnumerable<string>> names, string text) where T : class
+            => Matches(items, names, text).FirstOrDefault();
+
+        private static List<T> Matches<T>(IEnumerable<T> items, Func<T, IEnumerable<string>> names, string text)
         {
             var list = items.ToList();
             text = (text ?? "").Trim();
-            if (text.Length == 0) return null;
-            return list.FirstOrDefault(i => names(i).Any(n => n != null && string.Equals(n.Trim(), text, StringComparison.OrdinalIgnoreCase)))
-                ?? list.FirstOrDefault(i => names(i).Any(n => n != null && n.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
+            if (text.Length == 0) return new List<T>();
+            var exact = list.Where(i => names(i).Any(n => n != null && string.Equals(n.Trim(), text, StringComparison.OrdinalIgnoreCase))).ToList();
+            return exact.Count > 0 ? exact : list.Where(i => names(i).Any(n => n != null && n.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
         }
 
         // "#3 rest" or "3 rest" → 3 and "rest"; no number → 0 and the whole text.

@@ -331,7 +331,7 @@ namespace Xamarin.Forms.Xaml
             }
             if (children.Count == 0)
             {
-                SetMember(obj, m, ParseValue(Text(propEl), propEl), propEl);
+                SetMember(obj, m, Text(propEl), propEl);        // element text is literal (markup only in attributes)
                 return;
             }
             foreach (XElement child in children)
