@@ -77,8 +77,9 @@ namespace SymeVex.Platform
         {
             Title = TitleOf(Page);
             Tabs = FindTabs(Page);
+            // Toolbar items sit on the navigation bar: none for a page whose bar is hidden.
             for (Element e = Page; e != null; e = e.Parent)
-                if (e is Page p)
+                if (e is Page p && NavigationPage.GetHasNavigationBar(p))
                     foreach (ToolbarItem item in p.ToolbarItems)
                         Toolbar.Add((item, ToolbarLabel(item)));
             foreach (var (item, label) in Toolbar)
@@ -173,8 +174,9 @@ namespace SymeVex.Platform
                         Pickers.Add(combo);
                         var items = (combo.ItemsSource ?? new object[0]).Cast<object>().Select(combo.DisplayText);
                         var selected = (combo.SelectedItems ?? new System.Collections.ObjectModel.ObservableCollection<object>()).Select(combo.DisplayText);
-                        Add(parent, "combo #" + Pickers.Count + Named(combo) + " \"" + combo.Placeholder + "\": " + string.Join(" | ", items)
+                        Node node = Add(parent, "combo #" + Pickers.Count + Named(combo) + " \"" + combo.Placeholder + "\": " + string.Join(" | ", items)
                             + "; selected: " + string.Join(", ", selected));
+                        if (combo.Header != null) Walk(combo.Header, node);   // the drop-down's header (e.g. "Select All")
                         return;
                     }
                 case ActivityIndicator spinner:

@@ -236,7 +236,7 @@ namespace SymeVex.Platform
 
         public const string Help = "commands: tap <button/toolbar item/text>, type <entry #> <text>, pick <picker title or #> <item>, "
             + "toggle <switch #>, set <input #> <number>, select <row #>, expand <header>, tab <title>, alert <answer>, "
-            + "notify <text>, offline, online, sleep, resume, show, quit";
+            + "notify <text>, back, offline, online, sleep, resume, show, quit";
 
         // Runs one command on the UI thread.
         private void Execute(string line)
@@ -297,6 +297,8 @@ namespace SymeVex.Platform
                     return AnswerAlert(arg);
                 case "tab":
                     return Tab(arg);
+                case "back":
+                    return Back(app);
             }
             PageText page = PageText.Of(StandInPlatform.TopPage());
             switch (verb)
@@ -433,6 +435,20 @@ namespace SymeVex.Platform
                 ?? Find(tabs.Children, p => new[] { p.Title }, title);
             if (tab == null) return "no tab '" + title + "': " + string.Join(" | ", tabs.Children.Select(p => p.Title));
             tabs.CurrentPage = tab;
+            return null;
+        }
+
+        // The phone's back button: the innermost navigation page that can go back pops its page, else the top modal page is closed.
+        private static string Back(Application app)
+        {
+            for (Page p = StandInPlatform.TopPage(); p != null; p = p.Parent as Page)
+                if (p is NavigationPage nav && nav.StackDepth > 1)
+                {
+                    nav.PopAsync();
+                    return null;
+                }
+            if (app?.MainPage == null || app.MainPage.Navigation.ModalStack.Count == 0) return "nothing to go back to";
+            app.MainPage.Navigation.PopModalAsync();
             return null;
         }
 

@@ -339,7 +339,12 @@ public static class Api
                 r["value"] = Num(r, isTank ? "volume" : isProbe ? "temp" : "distance").ToString(CultureInfo.InvariantCulture);
             result.Add((at, r));
         }
-        return result.OrderByDescending(x => x.At).Select(x => x.Reading).ToList();
+        var list = result.OrderByDescending(x => x.At).Select(x => x.Reading).ToList();
+        // Each reading's ConsumedMass, which the app sums for "All Readings": the mass eaten since the reading before (a refill counts as none).
+        for (var i = 0; i + 1 < list.Count; i++)
+            if (list[i]["consumedMass"] == null && list[i]["mass"] != null)
+                list[i]["consumedMass"] = Math.Max(0, Num(list[i + 1], "mass") - Num(list[i], "mass"));
+        return list;
     }
 
     static List<JsonObject> UserNotifications(PortalData data, string userId, List<string> accountIds) =>

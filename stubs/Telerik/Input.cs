@@ -80,7 +80,25 @@ namespace Telerik.XamarinForms.Input
         public string Placeholder { get; set; }
         public DataTemplate ItemTemplate { get; set; }
         public DataTemplate SelectedItemTemplate { get; set; }
-        public DataTemplate HeaderTemplate { get; set; }
+        private DataTemplate headerTemplate;
+        private View header;
+
+        public DataTemplate HeaderTemplate
+        {
+            get => headerTemplate;
+            set
+            {
+                headerTemplate = value;
+                View old = header;
+                header = value?.CreateContent() as View;
+                Prop.Adopt(this, old, header);
+            }
+        }
+
+        // The drop-down's header, built from HeaderTemplate on the combo's BindingContext (the screen shows it with the items).
+        public View Header => header;
+
+        public override System.Collections.Generic.IEnumerable<Element> LogicalChildren => header == null ? new Element[0] : new Element[] { header };
         public double DropDownHeight { get; set; }
 
         // The text shown for an item: its DisplayMemberPath property, else ToString().

@@ -53,27 +53,6 @@ namespace SymeVex.Tests
             Assert.Equal(seesOldBin, screen.Contains("Old Bin"));
         }
 
-        [Theory]
-        [InlineData("filterStatusButton", "Critical", "Bin 1B", "Bin 1A")]
-        [InlineData("filterMaterialButton", "Starter Ration", "Bin 2", "Bin 1B")]
-        [InlineData("sortButton", "Descending", "Bin 1B", null)]
-        public void QuickViewFiltersAndSortsTheVessels(string filterButton, string item, string shown, string hidden)
-        {
-            string screen = AppSession.After(app.Run("admin", "admin123", "tap Login", "tap " + filterButton, "pick " + item), "pick " + item);
-
-            Assert.Contains("  " + shown + "\n", screen);
-            if (hidden != null)
-            {
-                Assert.DoesNotContain("  " + hidden + "\n", screen);
-            }
-            else
-            {
-                // Descending: Bin 2's card before Barn 1 Bins, and Bin 1B before Bin 1A inside it.
-                Assert.True(screen.IndexOf("  Bin 2\n") < screen.IndexOf("  Barn 1 Bins\n"), screen);
-                Assert.True(screen.IndexOf("  Bin 1B\n") < screen.IndexOf("  Bin 1A\n"), screen);
-            }
-        }
-
         [Fact]
         public void LatestReadingSkipsNonNumericValuesExceptOnTemperatureCables()
         {

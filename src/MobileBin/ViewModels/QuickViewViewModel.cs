@@ -165,7 +165,6 @@ namespace SymeVex.ViewModels
         {
             quickViewVesselGroup.SetGroupMaxMass();
             quickViewVesselGroup.ChartData = new ObservableCollection<SeriesChartData>();
-            quickViewVesselGroup.ConsumptionChartData = new ObservableCollection<SeriesChartData>();
             foreach (var vessel in quickViewVesselGroup.Vessels)
             {
                 var vesselGroupChartData = new List<ChartData>();
@@ -244,6 +243,7 @@ namespace SymeVex.ViewModels
 
             if (type == "Consumption Chart")
             {
+                quickViewVesselGroup.ConsumptionChartData = new ObservableCollection<SeriesChartData>();
                 var vesselGroupConsumptionChartData = new List<ChartData>();
                 List<Reading> vesselReadings = new List<Reading>();
                 if (quickViewVesselGroup.Vessels[0]?.DistanceSensors?.Count > 1)

@@ -95,11 +95,14 @@ namespace SymeVex.Views
                 {
                     group.ChartTypePickList = new ObservableCollection<PickerItem>() { new PickerItem("Volume") };
                 }
-
-                group.SelectedChartItem = group.ChartTypePickList[0];
             }
 
             await ViewModel.GetGroupReadingForChart(group, DateTime.Now.AddDays(-7), expander.HeaderText);
+
+            if (expander.HeaderText == "Chart")
+            {
+                group.SelectedChartItem = group.ChartTypePickList[0];
+            }
 
             CreateCharts(chartContainer, group, expander.HeaderText);
         }
@@ -468,7 +471,7 @@ namespace SymeVex.Views
         private async void NotificationClick(object sender, EventArgs e)
         {
             ViewModel.IsLoading = true;
-            await Navigation.PushAsync(new NavigationPage(new NotificationView(new NotificationViewModel())));
+            await Navigation.PushAsync(new NotificationView(new NotificationViewModel()));
             ViewModel.IsLoading = false;
         }
 

@@ -439,7 +439,8 @@ namespace SymeVex.ViewModels
             IsBusy = false;
 
             //Using a messaging center call to let subscribers know that the card settings was updated.
-            MessagingCenter.Send(this, "UpdateCardSetting", cardSettings);
+            if (cardSettings != null)
+                MessagingCenter.Send(this, "UpdateCardSetting", cardSettings);
 
             // Close this view
             await Application.Current.MainPage.Navigation.PopModalAsync();

@@ -59,8 +59,7 @@ namespace SymeVex.Views
                     _myTimer.Stop();
                     ShowAlertAndLogout("Your user profile has been updated, please log back in to continue. If you have any questions please contact your account administrator or the SelveRen support team.");
                 }
-
-                if (JsonConvert.SerializeObject(user.AssignedAccounts) != JsonConvert.SerializeObject(App.CurrentUser.AssignedAccounts))
+                else if (JsonConvert.SerializeObject(user.AssignedAccounts) != JsonConvert.SerializeObject(App.CurrentUser.AssignedAccounts))
                 {
                     _myTimer.Stop();
                     ShowAlertAndLogout("Your user profile has been updated, please log back in to continue. If you have any questions please contact your account administrator or the SelveRen support team.");
@@ -89,6 +88,7 @@ namespace SymeVex.Views
 
                 DisplayAlert("Notification", message, "OK").ContinueWith(async (task) =>
                 {
+                    _autoLogoutTimer.Stop();
                     await _authService.LogoutAsync();
                 });
             });

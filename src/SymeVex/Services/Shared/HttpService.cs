@@ -92,6 +92,7 @@ namespace SymeVex.Services.Shared
             {
                 if (Xamarin.Forms.Application.Current.MainPage.Title != "Login")
                 {
+                    App.CurrentUser = null;
                     Xamarin.Forms.Application.Current.MainPage = new LoginView();
                 }
                 return null;

@@ -23,7 +23,7 @@ namespace SymeVex.Views
             InitializeComponent();
 
             _notificationService = DependencyService.Get<INotificationService>();
-            BindingContext = ViewModel = new NotificationViewModel();
+            BindingContext = ViewModel = notificationViewModel;
 
             Analytics.TrackEvent("Notification View event");
         }

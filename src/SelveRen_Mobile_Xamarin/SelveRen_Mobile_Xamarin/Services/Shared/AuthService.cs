@@ -72,6 +72,7 @@ namespace SymeVex.Services.Shared
                 }
 
                 Settings.CurrentUserId = Settings.AccessToken = String.Empty;
+                App.CurrentUser = null;
 
                 MainThread.BeginInvokeOnMainThread(() =>
                 {

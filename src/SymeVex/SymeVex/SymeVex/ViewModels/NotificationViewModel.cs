@@ -51,6 +51,18 @@ namespace SymeVex.ViewModels
 
             NotificationGridData = new ObservableCollection<NotificationGridData>();
 
+            foreach (NotificationGridData notification in userNotifications.Select(userNotification => new NotificationGridData
+            {
+                NotificationId = userNotification.NotificationId,
+                Message = userNotification.Notification.Message,
+                AlertType = userNotification.Notification.AlertType,
+                IsRead = userNotification.IsRead,
+                CreatedDttm = userNotification.Notification.CreatedDttm.ToLocalTime()
+            }))
+            {
+                NotificationGridData.Add(notification);
+            }
+
             OnPropertyChanged();
         }
 
@@ -61,6 +73,7 @@ namespace SymeVex.ViewModels
 
             foreach (NotificationGridData notification in UserNotifications.Select(userNotification => new NotificationGridData
             {
+                NotificationId = userNotification.NotificationId,
                 Message = userNotification.Notification.Message,
                 AlertType = userNotification.Notification.AlertType,
                 IsRead = userNotification.IsRead,

@@ -87,8 +87,10 @@ namespace SymeVex.ViewModels
                 }
             }
 
-            vessel.ChartData = new ObservableCollection<SeriesChartData>();
-            vessel.ConsumptionChartData = new ObservableCollection<SeriesChartData>();
+            if (type == "Chart")
+                vessel.ChartData = new ObservableCollection<SeriesChartData>();
+            else
+                vessel.ConsumptionChartData = new ObservableCollection<SeriesChartData>();
 
             vessel.SetChartData(vessel, type);
                             
