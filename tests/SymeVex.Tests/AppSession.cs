@@ -27,11 +27,11 @@ namespace SymeVex.Tests
 
         public async Task DisposeAsync() => await Portal.StopAsync();
 
-        /// <summary>Runs the host with the given commands; a line "!expire" makes the portal forget its tokens
-        /// (as a restart does) before the next command is read. Returns all the screen printed.</summary>
-        public string Run(string user, string password, params string[] commands)
+        /// <summary>Runs the host with the given steps: a string is a command; an Action runs in the test when the screen
+        /// asks for the next command (the app idle), e.g. a change in the portal's data. Returns all the screen printed.</summary>
+        public string Run(string user, string password, params object[] steps)
         {
-            var input = new ScriptReader(commands.Append("quit"), this);
+            var input = new StepReader(steps.Append("quit"));
             var output = new StringWriter();
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
@@ -58,25 +58,20 @@ namespace SymeVex.Tests
             return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
         }
 
-        private sealed class ScriptReader : TextReader
+        private sealed class StepReader : TextReader
         {
-            private readonly Queue<string> lines;
-            private readonly AppSession session;
+            private readonly Queue<object> steps;
 
-            public ScriptReader(IEnumerable<string> lines, AppSession session)
-            {
-                this.lines = new Queue<string>(lines);
-                this.session = session;
-            }
+            public StepReader(IEnumerable<object> steps) => this.steps = new Queue<object>(steps);
 
             public override string ReadLine()
             {
-                while (lines.Count > 0 && lines.Peek() == "!expire")
+                while (steps.Count > 0 && steps.Peek() is Action action)
                 {
-                    lines.Dequeue();
-                    session.Data.AccessTokens.Clear();
+                    steps.Dequeue();
+                    action();
                 }
-                return lines.Count > 0 ? lines.Dequeue() : null;
+                return steps.Count > 0 ? (string)steps.Dequeue() : null;
             }
         }
     }

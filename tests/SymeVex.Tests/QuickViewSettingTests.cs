@@ -62,7 +62,7 @@ namespace SymeVex.Tests
         {
             WithFarmerSettings(() =>
             {
-                string output = app.Run("farmer", "farmer123", "tap Login", "tap Volume", "!expire", "tap Update");
+                string output = app.Run("farmer", "farmer123", "tap Login", "tap Volume", (Action)(() => app.Data.AccessTokens.Clear()), "tap Update");
 
                 string screen = AppSession.After(output, "tap Update");
                 Assert.DoesNotContain("Exception", screen);

@@ -26,7 +26,7 @@ namespace SymeVex.Tests
             MainPage mainPage = null;
             string output;
             using (portal.Listen())
-                output = Run("farmer", "farmer123", "tap Login", (Action)(() => mainPage = (MainPage)Application.Current.MainPage),
+                output = app.Run("farmer", "farmer123", "tap Login", (Action)(() => mainPage = (MainPage)Application.Current.MainPage),
                     "tab Profile", "tap Log out", (Action)(() => RaiseUserCheckTimer(mainPage)), "show");
 
             Assert.Contains("=== Login ===\n[Login]", AppSession.After(output, "tap Log out"));
@@ -43,7 +43,7 @@ namespace SymeVex.Tests
             try
             {
                 DateTime checkedAt = DateTime.MinValue;
-                string output = Run("farmer", "farmer123", "tap Login", (Action)(() =>
+                string output = app.Run("farmer", "farmer123", "tap Login", (Action)(() =>
                 {
                     lock (app.Data.Sync)
                     {
@@ -79,7 +79,7 @@ namespace SymeVex.Tests
             try
             {
                 SetFarmerReadMarks(true);
-                string output = Run("farmer", "farmer123", "tap Login", "notify {\"equipmentId\":\"v-bin-1b\"}", "notify Bin 1B is low",
+                string output = app.Run("farmer", "farmer123", "tap Login", "notify {\"equipmentId\":\"v-bin-1b\"}", "notify Bin 1B is low",
                     (Action)(() => SetFarmerReadMarks(false)), "alert OK",
                     (Action)(() => SpinWait.SpinUntil(() => App.UserNotificationCount == marks.Count, 10000)), "show");
 
@@ -104,7 +104,7 @@ namespace SymeVex.Tests
             try
             {
                 SetFarmerReadMarks(true);
-                string output = Run("farmer", "farmer123", "tap Login", "sleep", (Action)(() => SetFarmerReadMarks(false)), "resume");
+                string output = app.Run("farmer", "farmer123", "tap Login", "sleep", (Action)(() => SetFarmerReadMarks(false)), "resume");
 
                 Assert.Contains("[bell (0)]", AppSession.After(output, "sleep"));
                 Assert.Contains("[bell (" + marks.Count + ")]", AppSession.After(output, "resume"));
@@ -119,7 +119,7 @@ namespace SymeVex.Tests
         public void ExpiredSessionReturnsToSignInAndOtherFailuresShowRequestFailed()
         {
             MainPage mainPage = null;
-            string expired = Run("farmer", "farmer123", "tap Login", (Action)(() =>
+            string expired = app.Run("farmer", "farmer123", "tap Login", (Action)(() =>
             {
                 mainPage = (MainPage)Application.Current.MainPage;
                 app.Data.AccessTokens.Clear();   // as a restart of the portal does
@@ -131,7 +131,7 @@ namespace SymeVex.Tests
             try
             {
                 // The portal no longer knows the user: 404 when resume reads it again.
-                string output = Run("farmer", "farmer123", "tap Login", (Action)(() => { lock (app.Data.Sync) app.Data.User("user-farmer")["id"] = "user-farmer-gone"; }), "resume");
+                string output = app.Run("farmer", "farmer123", "tap Login", (Action)(() => { lock (app.Data.Sync) app.Data.User("user-farmer")["id"] = "user-farmer-gone"; }), "resume");
 
                 string screen = AppSession.After(output, "resume");
                 Assert.Contains("=== Quick View ===", screen);
@@ -163,44 +163,6 @@ namespace SymeVex.Tests
             var elapsed = (ElapsedEventHandler)typeof(System.Timers.Timer).GetField("_onIntervalElapsed", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(timer);
             Task.Run(() => elapsed(timer, null)).Wait();
-        }
-
-        /// <summary>As AppSession.Run, with steps between the commands: an Action runs in the test when the screen asks for the
-        /// next command (the app idle), e.g. a change in the portal's data.</summary>
-        private string Run(string user, string password, params object[] steps)
-        {
-            var output = new StringWriter();
-            TextReader oldIn = Console.In;
-            TextWriter oldOut = Console.Out;
-            Console.SetIn(new StepReader(steps.Append("quit")));
-            Console.SetOut(output);
-            try
-            {
-                SymeVex.Host.Program.Main(new[] { app.Url, "--user", user, "--password", password });
-            }
-            finally
-            {
-                Console.SetIn(oldIn);
-                Console.SetOut(oldOut);
-            }
-            return output.ToString();
-        }
-
-        private sealed class StepReader : TextReader
-        {
-            private readonly Queue<object> steps;
-
-            public StepReader(IEnumerable<object> steps) => this.steps = new Queue<object>(steps);
-
-            public override string ReadLine()
-            {
-                while (steps.Count > 0 && steps.Peek() is Action action)
-                {
-                    steps.Dequeue();
-                    action();
-                }
-                return steps.Count > 0 ? (string)steps.Dequeue() : null;
-            }
         }
 
         /// <summary>The paths of the requests the in-process portal receives while listening (ASP.NET Core's hosting events).</summary>
