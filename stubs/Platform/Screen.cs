@@ -236,7 +236,10 @@ namespace SymeVex.Platform
 
         public const string Help = "commands: tap <button/toolbar item/text>, type <entry #> <text>, pick <picker title or #> <item>, "
             + "toggle <switch #>, set <input #> <number>, select <row #>, expand <header>, tab <title>, alert <answer>, "
-            + "notify <text>, back, offline, online, sleep, resume, show, quit";
+            + "notify <text>, refresh, back, offline, online, sleep, resume, show, quit";
+
+        private static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(element.LogicalChildren.SelectMany(Descendants));
 
         // Runs one command on the UI thread.
         private void Execute(string line)
@@ -318,6 +321,14 @@ namespace SymeVex.Platform
                         PageText.Target target = found[nth - 1];
                         if (target.Element != null && !target.Element.IsEnabled) return "'" + arg + "' is disabled";
                         target.Act();
+                        return null;
+                    }
+                case "refresh":
+                    {
+                        // Pull-to-refresh: the page's RefreshView starts refreshing, which runs its Command.
+                        RefreshView refreshView = Descendants(page.Page).OfType<RefreshView>().FirstOrDefault(v => v.IsVisible);
+                        if (refreshView == null) return "nothing to pull to refresh";
+                        refreshView.IsRefreshing = true;
                         return null;
                     }
                 case "expand":

@@ -11,9 +11,13 @@ namespace SymeVex.Tests
         public QuickViewTests(AppSession app) => this.app = app;
 
         [Fact]
-        public void LoadShowsSitesGroupsAndCardsWithHudAreasTankAndTemperatures()
+        public void LoadShowsSitesGroupsAndCardsWithHudAreasTankAndTemperaturesAndPullToRefreshReloads()
         {
-            string screen = AppSession.After(app.Run("admin", "admin123", "tap Login"), "tap Login");
+            JsonObject tank = app.Data.Find("vessels", "vesselId", "v-tank-1");
+            string output = app.Run("admin", "admin123", "tap Login", (Action)(() => tank["vesselName"] = "Tank One"), "refresh");
+            tank["vesselName"] = "Tank 1";
+            string screen = AppSession.After(output, "tap Login");
+            Assert.Contains("Tank One", AppSession.After(output, "refresh"));
 
             foreach (string site in new[] { "Heartland Yard", "North Farm Barns", "South Farm Grain" })
                 Assert.Contains("\n" + site + "\n", screen);
