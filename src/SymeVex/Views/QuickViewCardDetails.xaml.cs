@@ -1,7 +1,6 @@
 using SymeVex.ViewModels;
 using System;
 using System.ComponentModel;
-using Telerik.XamarinForms.Chart;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -142,15 +141,15 @@ namespace SymeVex.Views
 
                 // Level chart
                 cardLayout.Children.Add(CreateChartExpander(nameScope, "Chart", "expander", "chart", "HasDistanceSensor",
-                    CreateChartToolbar("ChartUnit", "Pick Chart Type", "ChartTypePickList", "SelectedItem"), new LineSeries(), root.GetChartData));
+                    CreateChartToolbar("ChartUnit", "Pick Chart Type", "ChartTypePickList", "SelectedItem"), root.GetChartData));
 
                 // Consumption chart
                 cardLayout.Children.Add(CreateChartExpander(nameScope, "Consumption Chart", "consumptionExpander", "consumptionChart", "HasDistanceSensor",
-                    CreateChartToolbar("ConsumptionChartUnit", "Consumption Calculation", "ConsumptionChartTypePickList", "SelectedConsumptionChartItem"), new BarSeries(), root.GetChartData));
+                    CreateChartToolbar("ConsumptionChartUnit", "Consumption Calculation", "ConsumptionChartTypePickList", "SelectedConsumptionChartItem"), root.GetChartData));
 
                 // Temperature probe chart
                 cardLayout.Children.Add(CreateChartExpander(nameScope, "Temperature Probe Chart", "tempProbeExpander", "tempProbeChart", "HasTempProbeSensor",
-                    CreateChartToolbar("TempProbeChartUnit", null, null, null), new LineSeries(), root.GetTempProbeChartData));
+                    CreateChartToolbar("TempProbeChartUnit", null, null, null), root.GetTempProbeChartData));
 
                 card.Content = cardLayout;
                 return card;
@@ -212,7 +211,7 @@ namespace SymeVex.Views
             }
 
             private RadBorder CreateChartExpander(INameScope nameScope, string headerText, string expanderName, string chartName,
-                string isVisiblePath, Grid chartToolbar, CartesianSeries series, PropertyChangedEventHandler getChartData)
+                string isVisiblePath, Grid chartToolbar, PropertyChangedEventHandler getChartData)
             {
                 var expander = new RadExpander
                 {
@@ -247,16 +246,8 @@ namespace SymeVex.Views
                 nameScope.RegisterName(chartName + "Container", chartContainer);
                 chartContainer.Children.Add(chartToolbar);
 
-                var chart = new RadCartesianChart
-                {
-                    HeightRequest = 300,
-                    HorizontalAxis = new DateTimeContinuousAxis(),
-                    VerticalAxis = new NumericalAxis { Maximum = 50, Minimum = 0 }
-                };
-                chart.Series.Add(series);
                 var chartLayout = new StackLayout { StyleId = chartName + "Layout" };
                 nameScope.RegisterName(chartName + "Layout", chartLayout);
-                chartLayout.Children.Add(chart);
                 chartContainer.Children.Add(chartLayout);
 
                 var chartLegends = new StackLayout

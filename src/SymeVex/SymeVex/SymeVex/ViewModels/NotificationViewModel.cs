@@ -69,21 +69,7 @@ namespace SymeVex.ViewModels
         public async Task MarkAllAsRead()
         {
             UserNotifications = await _notificationService.MarkAllNotificationsAsRead(App.CurrentUser.Id);
-            NotificationGridData = new ObservableCollection<NotificationGridData>();
-
-            foreach (NotificationGridData notification in UserNotifications.Select(userNotification => new NotificationGridData
-            {
-                NotificationId = userNotification.NotificationId,
-                Message = userNotification.Notification.Message,
-                AlertType = userNotification.Notification.AlertType,
-                IsRead = userNotification.IsRead,
-                CreatedDttm = userNotification.Notification.CreatedDttm.ToLocalTime()
-            }))
-            {
-                NotificationGridData.Add(notification);
-            }
-
-            OnPropertyChanged();
+            GenerateNotifications(UserNotifications);
         }
 
         public async Task MarkAsRead(List<string> notificationIds)
