@@ -25,6 +25,7 @@ namespace SymeVex.Tests
             Assert.Contains("68.5%", screen);                                          // HUD (Percent Full)
             Assert.Contains("Mass\n  13.49 T\n  Volume\n  540 ft3\n  Headspace (M)", screen);   // four areas
             Assert.Contains("Current\n  641\n  gal", screen);                          // tank info
+            Assert.Contains("gauge 0..100: 64.1; ranges 0-10 10-25 25-100", screen);    // tank gauge bands
             Assert.Contains("gauge -40..140: 41", screen);                             // temperature probe
             Assert.Contains("Amb\n  66 °F\n  Min\n  55.8 °F", screen);                 // temperature cable
         }
