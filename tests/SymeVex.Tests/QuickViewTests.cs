@@ -103,6 +103,21 @@ namespace SymeVex.Tests
             string json = batch.ToJsonString();
             Assert.Contains("\"DigiSensorName\":\"SR-1001\"", json);
             Assert.Contains("\"RemoteItId\":\"80:00:00:00:01:0A:00:01\"", json);
+
+            // A group whose sensor has no gateway id: "not supported", and nothing is sent.
+            JsonObject gateway = app.Data.Find("vessels", "vesselId", "v-tank-1")["sensors"][0]["gateway"].AsObject();
+            string remoteItId = (string)gateway["remoteItDeviceId"];
+            try
+            {
+                output = app.Run("admin", "admin123", "tap Login", (Action)(() => gateway.Remove("remoteItDeviceId")), "refresh",
+                    "tap SinglePushReadingBtn #1", "alert Yes");
+            }
+            finally
+            {
+                gateway["remoteItDeviceId"] = remoteItId;
+            }
+            Assert.Contains("New readings request is not supported", AppSession.After(output, "alert Yes"));
+            lock (app.Data.Sync) Assert.Equal(before + 1, app.Data.ReadingRequests.Count);
         }
 
         [Fact]
