@@ -61,25 +61,24 @@ namespace SymeVex.Platform
 
                     Screen screen = Screen.Current;
                     Match error = Regex.Match(html, @"<p\b[^>]*class=""error""[^>]*>(.*?)</p>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                    if (error.Success) Say(screen, "Sign-in: " + WebUtility.HtmlDecode(Regex.Replace(error.Groups[1].Value, "<[^>]*>", "")).Trim());
-                    Say(screen, "Sign-in page: " + url);
+                    if (error.Success) screen.WriteLine("Sign-in: " + WebUtility.HtmlDecode(Regex.Replace(error.Groups[1].Value, "<[^>]*>", "")).Trim());
+                    screen.WriteLine("Sign-in page: " + url);
 
                     string user, password;
                     if (!settingsTried && User != null && Password != null)
                     {
-                        settingsTried = true;
                         user = User;
                         password = Password;
-                        Say(screen, "User name: " + user);
+                        screen.WriteLine("User name: " + user);
                     }
                     else
                     {
-                        settingsTried = true;
-                        user = await AskAsync(screen, "User name: ", false).ConfigureAwait(false);
+                        user = await screen.ReadLineAsync("User name: ", false).ConfigureAwait(false);
                         if (user == null) return Cancelled();
-                        password = await AskAsync(screen, "Password: ", true).ConfigureAwait(false);
+                        password = await screen.ReadLineAsync("Password: ", true).ConfigureAwait(false);
                         if (password == null) return Cancelled();
                     }
+                    settingsTried = true;
 
                     var fields = new List<KeyValuePair<string, string>>();
                     foreach (Match input in Regex.Matches(form.Groups[1].Value, @"<input\b[^>]*>", RegexOptions.IgnoreCase))
@@ -108,19 +107,6 @@ namespace SymeVex.Platform
             Match m = Regex.Match(tag, @"\b" + name + @"\s*=\s*(?:""([^""]*)""|'([^']*)')", RegexOptions.IgnoreCase);
             if (!m.Success) return null;
             return WebUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
-        }
-
-        private static void Say(Screen screen, string text)
-        {
-            if (screen != null) screen.WriteLine(text);
-            else Console.WriteLine(text);
-        }
-
-        private static Task<string> AskAsync(Screen screen, string prompt, bool secret)
-        {
-            if (screen != null) return screen.ReadLineAsync(prompt, secret);
-            Console.Write(prompt);
-            return Task.Run(() => Console.In.ReadLine());
         }
     }
 }

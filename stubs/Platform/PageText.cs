@@ -1,6 +1,5 @@
 // Stand-in for the phone: what the screen draws — the page on top written as text, with its tappable and numbered controls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -173,7 +172,7 @@ namespace SymeVex.Platform
                     {
                         Pickers.Add(combo);
                         var items = (combo.ItemsSource ?? new object[0]).Cast<object>().Select(combo.DisplayText);
-                        var selected = (combo.SelectedItems ?? new System.Collections.ObjectModel.ObservableCollection<object>()).Select(combo.DisplayText);
+                        var selected = (combo.SelectedItems ?? Enumerable.Empty<object>()).Select(combo.DisplayText);
                         Node node = Add(parent, "combo #" + Pickers.Count + Named(combo) + " \"" + combo.Placeholder + "\": " + string.Join(" | ", items)
                             + "; selected: " + string.Join(", ", selected));
                         if (combo.Header != null) Walk(combo.Header, node);   // the drop-down's header (e.g. "Select All")
@@ -194,11 +193,12 @@ namespace SymeVex.Platform
                 case RadDataGrid grid:
                     {
                         var columns = grid.Columns.ToList();
-                        Node node = Add(parent, "grid: " + string.Join(" | ", columns.Select(c => c.HeaderText ?? (c as DataGridTypedColumn)?.PropertyName)));
+                        Node node = Add(parent, "grid: " + string.Join(" | ", columns.Select(c => c.HeaderText ?? c.PropertyName)));
                         foreach (object row in grid.Rows())
                         {
                             Rows.Add((grid, row));
-                            Add(node, "row #" + Rows.Count + (grid.SelectedItems.Contains(row) ? "*" : "") + ": "
+                            bool bold = columns.Any(c => grid.CellContentStyle(row, c) is DataGridTextCellStyle style && style.FontAttributes == FontAttributes.Bold);
+                            Add(node, "row #" + Rows.Count + (grid.SelectedItems.Contains(row) ? "*" : "") + (bold ? " (bold)" : "") + ": "
                                 + string.Join(" | ", columns.Select(c => OneLine(grid.CellText(row, c)))));
                         }
                         return;
@@ -288,8 +288,7 @@ namespace SymeVex.Platform
         {
             var sb = new StringBuilder("gauge");
             if (gauge.Axis != null) sb.Append(' ').Append(Fmt(gauge.Axis.Minimum)).Append("..").Append(Fmt(gauge.Axis.Maximum));
-            var values = gauge.Indicators.Select(i => i is GaugeTextIndicator t ? "\"" + t.Text + "\""
-                : i is GaugeSingleValueIndicatorBase s ? Fmt(s.Value) : null).Where(s => s != null).ToList();
+            var values = gauge.Indicators.Select(i => i is GaugeTextIndicator t ? "\"" + t.Text + "\"" : Fmt(((GaugeSingleValueIndicatorBase)i).Value)).ToList();
             if (values.Count > 0) sb.Append(": ").Append(string.Join(" ", values));
             var ranges = gauge.Ranges?.Ranges;
             if (ranges != null && ranges.Count > 0)
@@ -307,19 +306,8 @@ namespace SymeVex.Platform
 
         private static string Named(Element element) => string.IsNullOrEmpty(element.StyleId) ? "" : " " + element.StyleId;
 
-        public static string Fmt(object value)
-        {
-            switch (value)
-            {
-                case null: return "";
-                case DateTime d: return d.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
-                case double x: return x.ToString("0.##", CultureInfo.InvariantCulture);
-                case float x: return x.ToString("0.##", CultureInfo.InvariantCulture);
-                case decimal x: return x.ToString("0.##", CultureInfo.InvariantCulture);
-                case IFormattable f: return f.ToString(null, CultureInfo.InvariantCulture);
-                default: return value.ToString();
-            }
-        }
+        // The numbers shown (gauge and input values, chart values) are doubles.
+        private static string Fmt(object value) => value is double x ? x.ToString("0.##", CultureInfo.InvariantCulture) : value?.ToString() ?? "";
 
         // One line, with icon-font glyphs (private-use characters) written as their names.
         public static string OneLine(string text)

@@ -420,7 +420,7 @@ namespace SymeVex.Platform
             List<object> items = (combo.ItemsSource ?? new object[0]).Cast<object>().ToList();
             int i = IndexOf(items.Select(combo.DisplayText).ToList(), itemText);
             if (i < 0) return "no item '" + itemText + "' in " + TitleOf(combo);
-            if (!combo.SelectedItems.Contains(items[i])) combo.ToggleItem(items[i]);
+            if (!combo.SelectedItems.Contains(items[i])) combo.SelectedItems.Add(items[i]);
             return null;
         }
 
@@ -442,8 +442,7 @@ namespace SymeVex.Platform
             TabbedPage tabs = PageText.Of(StandInPlatform.TopPage()).Tabs;
             if (tabs == null) return "no tabs on this page";
             string Squash(string s) => (s ?? "").Replace(" ", "");
-            Page tab = Find(tabs.Children, p => new[] { p.Title, Squash(p.Title), (p as NavigationPage)?.RootPage?.Title }, Squash(title))
-                ?? Find(tabs.Children, p => new[] { p.Title }, title);
+            Page tab = Find(tabs.Children, p => new[] { Squash(p.Title), (p as NavigationPage)?.RootPage?.Title }, Squash(title));
             if (tab == null) return "no tab '" + title + "': " + string.Join(" | ", tabs.Children.Select(p => p.Title));
             tabs.CurrentPage = tab;
             return null;

@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace SymeVex.Platform
 {
-    // A single-threaded loop on the thread that runs it. Post enqueues; Send runs inline on the loop thread.
+    // A single-threaded loop on the thread that runs it; Post enqueues.
     // It counts the async-void operations started on it and, process-wide, the HTTP requests in flight,
     // so that the screen can tell when the app has nothing left to do.
     public sealed class UiLoop : SynchronizationContext
@@ -18,11 +18,8 @@ namespace SymeVex.Platform
 
         public UiLoop()
         {
-            Thread = Thread.CurrentThread;
             HttpWatch.Changed += Touch;
         }
-
-        public Thread Thread { get; }
 
         // Called with any exception thrown by a posted callback (the loop goes on).
         public Action<Exception> Error { get; set; }
@@ -53,27 +50,6 @@ namespace SymeVex.Platform
             }
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == Thread)
-            {
-                d(state);
-                return;
-            }
-            using (var done = new ManualResetEventSlim())
-            {
-                Exception error = null;
-                Post(s =>
-                {
-                    try { d(s); }
-                    catch (Exception e) { error = e; }
-                    finally { done.Set(); }
-                }, state);
-                done.Wait();
-                if (error != null) throw error;
-            }
-        }
-
         public override void OperationStarted()
         {
             Interlocked.Increment(ref pendingOperations);
@@ -85,8 +61,6 @@ namespace SymeVex.Platform
             Interlocked.Decrement(ref pendingOperations);
             Touch();
         }
-
-        public override SynchronizationContext CreateCopy() => this;
 
         // Runs the next posted callback, waiting up to timeoutMs for one. True if one ran.
         public bool RunOne(int timeoutMs)

@@ -7,67 +7,27 @@ using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Chart
 {
-    public enum AxisLabelFitMode { None, MultiLine, Rotate }
-    public enum AxisPlotMode { BetweenTicks, OnTicks }
-    public enum AxisLocation { Near, Far }
-    public enum TimeInterval { Millisecond, Second, Minute, Hour, Day, Week, Month, Quarter, Year }
-    public enum LegendOrientation { Horizontal, Vertical }
+    public enum AxisLabelFitMode { Rotate }
+    public enum AxisPlotMode { BetweenTicks }
+    public enum AxisLocation { Far }
+    public enum TimeInterval { Second, Minute }
+    public enum LegendOrientation { Horizontal }
 
-    public interface ILabelFormatter
-    {
-        string FormatValue(object value);
-    }
-
-    public abstract class LabelFormatterBase<T> : ILabelFormatter
+    public abstract class LabelFormatterBase<T>
     {
         public abstract string FormatTypedValue(T value);
-
-        public string FormatValue(object value)
-        {
-            return value is T typed ? FormatTypedValue(typed) : value?.ToString();
-        }
     }
 
     public class RadCartesianChart : View
     {
-        public static readonly BindableProperty HorizontalAxisProperty = Prop.Part<RadCartesianChart, CartesianAxis>(nameof(HorizontalAxis));
-        public static readonly BindableProperty VerticalAxisProperty = Prop.Part<RadCartesianChart, CartesianAxis>(nameof(VerticalAxis));
-
-        public RadCartesianChart()
-        {
-            Series = new ChildList<CartesianSeries>(this);
-        }
-
-        public CartesianAxis HorizontalAxis
-        {
-            get => (CartesianAxis)GetValue(HorizontalAxisProperty);
-            set => SetValue(HorizontalAxisProperty, value);
-        }
-
-        public CartesianAxis VerticalAxis
-        {
-            get => (CartesianAxis)GetValue(VerticalAxisProperty);
-            set => SetValue(VerticalAxisProperty, value);
-        }
-
-        public IList<CartesianSeries> Series { get; }
-
-        public override IEnumerable<Element> LogicalChildren
-        {
-            get
-            {
-                var children = new List<Element>();
-                if (HorizontalAxis != null) children.Add(HorizontalAxis);
-                if (VerticalAxis != null) children.Add(VerticalAxis);
-                children.AddRange(Series);
-                return children;
-            }
-        }
+        public CartesianAxis HorizontalAxis { get; set; }
+        public CartesianAxis VerticalAxis { get; set; }
+        public IList<CartesianSeries> Series { get; } = new List<CartesianSeries>();
     }
 
-    public abstract class CartesianAxis : Element
+    public abstract class CartesianAxis
     {
-        public ILabelFormatter LabelFormatter { get; set; }
+        public object LabelFormatter { get; set; }   // a LabelFormatterBase<T> (Telerik: ILabelFormatter)
         public AxisLabelFitMode LabelFitMode { get; set; }
         public AxisPlotMode PlotMode { get; set; }
         public AxisLocation Location { get; set; }
@@ -81,21 +41,8 @@ namespace Telerik.XamarinForms.Chart
 
     public class NumericalAxis : CartesianAxis
     {
-        public static readonly BindableProperty MinimumProperty = Prop.Of<NumericalAxis, double>(nameof(Minimum));
-        public static readonly BindableProperty MaximumProperty = Prop.Of<NumericalAxis, double>(nameof(Maximum));
-
-        public double Minimum
-        {
-            get => (double)GetValue(MinimumProperty);
-            set => SetValue(MinimumProperty, value);
-        }
-
-        public double Maximum
-        {
-            get => (double)GetValue(MaximumProperty);
-            set => SetValue(MaximumProperty, value);
-        }
-
+        public double Minimum { get; set; }
+        public double Maximum { get; set; }
         public string LabelFormat { get; set; }
     }
 
@@ -121,23 +68,10 @@ namespace Telerik.XamarinForms.Chart
         }
     }
 
-    public abstract class CartesianSeries : Element
+    public abstract class CartesianSeries
     {
-        public static readonly BindableProperty ItemsSourceProperty = Prop.Of<CartesianSeries, IEnumerable>(nameof(ItemsSource));
-        public static readonly BindableProperty DisplayNameProperty = Prop.Of<CartesianSeries, string>(nameof(DisplayName));
-
-        public IEnumerable ItemsSource
-        {
-            get => (IEnumerable)GetValue(ItemsSourceProperty);
-            set => SetValue(ItemsSourceProperty, value);
-        }
-
-        public string DisplayName
-        {
-            get => (string)GetValue(DisplayNameProperty);
-            set => SetValue(DisplayNameProperty, value);
-        }
-
+        public IEnumerable ItemsSource { get; set; }
+        public string DisplayName { get; set; }
         public PropertyNameDataPointBinding CategoryBinding { get; set; }
         public PropertyNameDataPointBinding ValueBinding { get; set; }
 

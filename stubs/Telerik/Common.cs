@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Common
 {
-    public class RadGradientStop : Element
+    public class RadGradientStop
     {
         public double Offset { get; set; }
         public Color Color { get; set; }
@@ -12,15 +12,11 @@ namespace Telerik.XamarinForms.Common
 
 namespace Telerik.XamarinForms.Common.Data
 {
-    public enum SortOrder { Ascending, Descending }
+    public enum SortOrder { Descending }
 
-    public abstract class SortDescriptorBase : BindableObject
-    {
-        public SortOrder SortOrder { get; set; }
-    }
-
-    public class PropertySortDescriptor : SortDescriptorBase
+    public class PropertySortDescriptor
     {
         public string PropertyName { get; set; }
+        public SortOrder SortOrder { get; set; }
     }
 }

@@ -5,12 +5,7 @@ namespace Telerik.XamarinForms.DataControls
 {
     public class SpinnerItemView : View
     {
-        public static readonly BindableProperty TextColorProperty = Prop.Of<SpinnerItemView, Color>(nameof(TextColor));
-
-        public Color TextColor
-        {
-            get => (Color)GetValue(TextColorProperty);
-            set => SetValue(TextColorProperty, value);
-        }
+        // The app's style sets it through a Setter (which needs the BindableProperty); nothing reads it.
+        public static readonly BindableProperty TextColorProperty = Prop.Of<SpinnerItemView, Color>("TextColor");
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using Telerik.XamarinForms.Common.Data;
@@ -10,8 +9,8 @@ using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.DataGrid
 {
-    public enum DataGridSelectionMode { None, Single, Multiple }
-    public enum DataGridSelectionUnit { Row, Cell }
+    public enum DataGridSelectionMode { Single }
+    public enum DataGridSelectionUnit { Row }
 
     public class RadDataGrid : View
     {
@@ -25,62 +24,48 @@ namespace Telerik.XamarinForms.DataGrid
             set => SetValue(ItemsSourceProperty, value);
         }
 
-        public bool AutoGenerateColumns { get; set; } = true;
-        public DataGridSelectionMode SelectionMode { get; set; } = DataGridSelectionMode.Single;
+        public bool AutoGenerateColumns { get; set; }
+        public DataGridSelectionMode SelectionMode { get; set; }
         public DataGridSelectionUnit SelectionUnit { get; set; }
-        public IList<DataGridColumn> Columns { get; } = new ObservableCollection<DataGridColumn>();
-        public IList<SortDescriptorBase> SortDescriptors { get; } = new ObservableCollection<SortDescriptorBase>();
+        public IList<DataGridColumn> Columns { get; } = new List<DataGridColumn>();
+        public IList<PropertySortDescriptor> SortDescriptors { get; } = new List<PropertySortDescriptor>();
         public IReadOnlyList<object> SelectedItems => selectedItems;
 
         public event EventHandler<DataGridSelectionChangedEventArgs> SelectionChanged;
 
-        // The rows as shown: ItemsSource sorted by the SortDescriptors.
+        // The rows as shown: ItemsSource sorted by the SortDescriptors (all descending).
         public IEnumerable<object> Rows()
         {
             if (!(ItemsSource is IEnumerable source)) return Enumerable.Empty<object>();
             IEnumerable<object> rows = source.Cast<object>();
             IOrderedEnumerable<object> sorted = null;
-            foreach (PropertySortDescriptor descriptor in SortDescriptors.OfType<PropertySortDescriptor>())
+            foreach (PropertySortDescriptor descriptor in SortDescriptors)
             {
                 Func<object, object> key = item => ReadProperty(item, descriptor.PropertyName);
-                bool descending = descriptor.SortOrder == SortOrder.Descending;
-                if (sorted == null)
-                    sorted = descending ? rows.OrderByDescending(key, Comparer<object>.Default) : rows.OrderBy(key, Comparer<object>.Default);
-                else
-                    sorted = descending ? sorted.ThenByDescending(key, Comparer<object>.Default) : sorted.ThenBy(key, Comparer<object>.Default);
+                sorted = sorted == null ? rows.OrderByDescending(key, Comparer<object>.Default) : sorted.ThenByDescending(key, Comparer<object>.Default);
             }
             return (sorted ?? rows).ToList();
         }
 
-        // The cell's value formatted by the column (CellContentFormat when set).
+        // The cell's value as text.
         public string CellText(object item, DataGridColumn column)
         {
-            var typed = column as DataGridTypedColumn;
-            object value = ReadProperty(item, typed?.PropertyName);
-            if (value == null) return string.Empty;
-            if (!string.IsNullOrEmpty(typed.CellContentFormat))
-                return string.Format(typed.CellContentFormat, value);
-            return value.ToString();
+            return ReadProperty(item, column.PropertyName)?.ToString() ?? string.Empty;
         }
 
-        // The styles the column's selectors choose for a cell, as the grid asks them when it draws the row.
-        public (DataGridStyle Decoration, DataGridStyle Content) CellStyle(object item, DataGridColumn column)
+        // The style the column's content selector picks for a cell, as the grid asks it when it draws the cell.
+        public DataGridStyle CellContentStyle(object item, DataGridColumn column)
         {
-            var info = new DataGridCellInfo(item, column);
-            DataGridStyle decoration = column.CellDecorationStyleSelector?.SelectStyle(info, this);
-            DataGridStyle content = (column as DataGridTypedColumn)?.CellContentStyleSelector?.SelectStyle(info, this);
-            return (decoration, content);
+            return column.CellContentStyleSelector?.SelectStyle(new DataGridCellInfo(item), this);
         }
 
         // What a tap on a row does: selects it (single selection) and raises SelectionChanged.
         public void SelectItem(object item)
         {
-            if (SelectionMode == DataGridSelectionMode.None) return;
             if (selectedItems.Count == 1 && Equals(selectedItems[0], item)) return;
-            List<object> removed = SelectionMode == DataGridSelectionMode.Single ? selectedItems.ToList() : new List<object>();
-            if (SelectionMode == DataGridSelectionMode.Single) selectedItems.Clear();
+            selectedItems.Clear();
             selectedItems.Add(item);
-            SelectionChanged?.Invoke(this, new DataGridSelectionChangedEventArgs(new[] { item }, removed));
+            SelectionChanged?.Invoke(this, new DataGridSelectionChangedEventArgs(new[] { item }));
         }
 
         private static object ReadProperty(object item, string propertyName)
@@ -93,47 +78,40 @@ namespace Telerik.XamarinForms.DataGrid
 
     public class DataGridSelectionChangedEventArgs : EventArgs
     {
-        public DataGridSelectionChangedEventArgs(IEnumerable<object> addedItems, IEnumerable<object> removedItems)
+        public DataGridSelectionChangedEventArgs(IEnumerable<object> addedItems)
         {
             AddedItems = addedItems;
-            RemovedItems = removedItems;
         }
 
         public IEnumerable<object> AddedItems { get; }
-        public IEnumerable<object> RemovedItems { get; }
     }
 
-    public abstract class DataGridColumn : BindableObject
-    {
-        public string HeaderText { get; set; }
-        public DataGridStyleSelector CellDecorationStyleSelector { get; set; }
-    }
-
-    public abstract class DataGridTypedColumn : DataGridColumn
+    public abstract class DataGridColumn
     {
         public string PropertyName { get; set; }
+        public string HeaderText { get; set; }
         public string CellContentFormat { get; set; }
+        public DataGridStyleSelector CellDecorationStyleSelector { get; set; }
         public DataGridStyleSelector CellContentStyleSelector { get; set; }
     }
 
-    public class DataGridTextColumn : DataGridTypedColumn
+    public class DataGridTextColumn : DataGridColumn
     {
     }
 
-    public class DataGridDateColumn : DataGridTypedColumn
+    public class DataGridDateColumn : DataGridColumn
     {
     }
 
+    // What Telerik passes a style selector for a cell; the app's selectors test for it and read Item.
     public class DataGridCellInfo
     {
-        public DataGridCellInfo(object item, DataGridColumn column)
+        internal DataGridCellInfo(object item)
         {
             Item = item;
-            Column = column;
         }
 
         public object Item { get; }
-        public DataGridColumn Column { get; }
     }
 
     public class DataGridStyleSelector
@@ -144,14 +122,13 @@ namespace Telerik.XamarinForms.DataGrid
         }
     }
 
-    public abstract class DataGridStyle : BindableObject
+    public abstract class DataGridStyle
     {
     }
 
     public class DataGridTextCellStyle : DataGridStyle
     {
         public FontAttributes FontAttributes { get; set; }
-        public Color TextColor { get; set; }
         public Color SelectedTextColor { get; set; }
     }
 

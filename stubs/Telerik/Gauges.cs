@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.DataVisualization.Gauges
 {
-    public enum GaugeElementPosition { Start, Center, End }
+    public enum GaugeElementPosition { Start, End }
 
     public abstract class RadGaugeBase : View
     {
@@ -31,17 +31,7 @@ namespace Telerik.XamarinForms.DataVisualization.Gauges
 
         public IList<GaugeIndicatorBase> Indicators { get; }
 
-        public override IEnumerable<Element> LogicalChildren
-        {
-            get
-            {
-                var children = new List<Element>();
-                if (Axis != null) children.Add(Axis);
-                children.AddRange(Indicators);
-                if (Ranges != null) children.Add(Ranges);
-                return children;
-            }
-        }
+        public override IEnumerable<Element> LogicalChildren => Prop.Children(Axis, Indicators, Ranges);
     }
 
     public class RadVerticalGauge : RadGaugeBase
@@ -152,7 +142,7 @@ namespace Telerik.XamarinForms.DataVisualization.Gauges
     {
         public static readonly BindableProperty TextProperty = Prop.Of<GaugeTextIndicator, string>(nameof(Text));
         public static readonly BindableProperty TextColorProperty = Prop.Of<GaugeTextIndicator, Color>(nameof(TextColor));
-        public static readonly BindableProperty FontAttributesProperty = Prop.Of<GaugeTextIndicator, FontAttributes>(nameof(FontAttributes));
+        public static readonly BindableProperty FontAttributesProperty = Prop.Of<GaugeTextIndicator, FontAttributes>("FontAttributes");
         public static readonly BindableProperty FontSizeProperty = Prop.Of<GaugeTextIndicator, double>(nameof(FontSize));
 
         public string Text
@@ -165,12 +155,6 @@ namespace Telerik.XamarinForms.DataVisualization.Gauges
         {
             get => (Color)GetValue(TextColorProperty);
             set => SetValue(TextColorProperty, value);
-        }
-
-        public FontAttributes FontAttributes
-        {
-            get => (FontAttributes)GetValue(FontAttributesProperty);
-            set => SetValue(FontAttributesProperty, value);
         }
 
         public double FontSize
@@ -218,24 +202,11 @@ namespace Telerik.XamarinForms.DataVisualization.Gauges
 
     public class GaugeRange : GaugeRangeBase
     {
-        public static readonly BindableProperty ColorProperty = Prop.Of<GaugeRange, Color>(nameof(Color));
-
-        public Color Color
-        {
-            get => (Color)GetValue(ColorProperty);
-            set => SetValue(ColorProperty, value);
-        }
+        public static readonly BindableProperty ColorProperty = Prop.Of<GaugeRange, Color>("Color");
     }
 
     public class GaugeGradientRange : GaugeRangeBase
     {
-        public GaugeGradientRange()
-        {
-            GradientStops = new ChildList<RadGradientStop>(this);
-        }
-
-        public IList<RadGradientStop> GradientStops { get; }
-
-        public override IEnumerable<Element> LogicalChildren => GradientStops;
+        public IList<RadGradientStop> GradientStops { get; } = new List<RadGradientStop>();
     }
 }

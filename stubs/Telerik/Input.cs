@@ -1,19 +1,20 @@
 // Stand-in for Telerik UI for Xamarin: Input (RadNumericInput with its ValueChangedEventArgs, RadComboBox).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Input
 {
-    public enum ComboBoxSelectionMode { Single, Multiple }
+    public enum ComboBoxSelectionMode { Multiple }
 
     public class RadNumericInput : View
     {
         public static readonly BindableProperty ValueProperty = Prop.Of<RadNumericInput, double?>(nameof(Value), null, BindingMode.TwoWay,
             (bindable, oldValue, newValue) => ((RadNumericInput)bindable).ValueChanged?.Invoke(bindable,
-                new NumericInput.ValueChangedEventArgs((double?)oldValue, (double?)newValue)));
+                new NumericInput.ValueChangedEventArgs((double?)newValue)));
         public static readonly BindableProperty MinimumProperty = Prop.Of<RadNumericInput, double>(nameof(Minimum), double.MinValue);
         public static readonly BindableProperty MaximumProperty = Prop.Of<RadNumericInput, double>(nameof(Maximum), double.MaxValue);
 
@@ -75,13 +76,13 @@ namespace Telerik.XamarinForms.Input
         }
 
         public ComboBoxSelectionMode SelectionMode { get; set; }
-        public bool IsDropDownClosedOnSelection { get; set; } = true;
+        public bool IsDropDownClosedOnSelection { get; set; }
         public string DisplayMemberPath { get; set; }
         public string Placeholder { get; set; }
         public DataTemplate ItemTemplate { get; set; }
         public DataTemplate SelectedItemTemplate { get; set; }
+        public double DropDownHeight { get; set; }
         private DataTemplate headerTemplate;
-        private View header;
 
         public DataTemplate HeaderTemplate
         {
@@ -89,17 +90,16 @@ namespace Telerik.XamarinForms.Input
             set
             {
                 headerTemplate = value;
-                View old = header;
-                header = value?.CreateContent() as View;
-                Prop.Adopt(this, old, header);
+                View old = Header;
+                Header = value?.CreateContent() as View;
+                Prop.Adopt(this, old, Header);
             }
         }
 
         // The drop-down's header, built from HeaderTemplate on the combo's BindingContext (the screen shows it with the items).
-        public View Header => header;
+        public View Header { get; private set; }
 
-        public override System.Collections.Generic.IEnumerable<Element> LogicalChildren => header == null ? new Element[0] : new Element[] { header };
-        public double DropDownHeight { get; set; }
+        public override IEnumerable<Element> LogicalChildren => Prop.Children(Header);
 
         // The text shown for an item: its DisplayMemberPath property, else ToString().
         public string DisplayText(object item)
@@ -109,19 +109,6 @@ namespace Telerik.XamarinForms.Input
             PropertyInfo property = item.GetType().GetProperty(DisplayMemberPath);
             return property?.GetValue(item)?.ToString() ?? string.Empty;
         }
-
-        // What a tap on an item of the drop-down does: toggles it in SelectedItems (Multiple) or makes it the only one (Single).
-        public void ToggleItem(object item)
-        {
-            ObservableCollection<object> selected = SelectedItems ?? (SelectedItems = new ObservableCollection<object>());
-            if (selected.Contains(item))
-            {
-                selected.Remove(item);
-                return;
-            }
-            if (SelectionMode == ComboBoxSelectionMode.Single) selected.Clear();
-            selected.Add(item);
-        }
     }
 }
 
@@ -129,13 +116,11 @@ namespace Telerik.XamarinForms.Input.NumericInput
 {
     public class ValueChangedEventArgs : EventArgs
     {
-        public ValueChangedEventArgs(double? oldValue, double? newValue)
+        public ValueChangedEventArgs(double? newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
 
-        public double? OldValue { get; }
         public double? NewValue { get; }
     }
 }

@@ -4,14 +4,12 @@ using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Primitives
 {
-    public enum ExpanderHeaderLocation { Top, Bottom }
-    public enum ExpandCollapseIndicatorLocation { Start, End }
+    public enum ExpanderHeaderLocation { Top }
+    public enum ExpandCollapseIndicatorLocation { Start }
 
-    [ContentProperty(nameof(Content))]
     public class RadExpander : View
     {
         public static readonly BindableProperty IsExpandedProperty = Prop.Of<RadExpander, bool>(nameof(IsExpanded));
-        public static readonly BindableProperty HeaderTextProperty = Prop.Of<RadExpander, string>(nameof(HeaderText));
         public static readonly BindableProperty HeaderProperty = Prop.Part<RadExpander, ExpanderHeader>(nameof(Header));
         public static readonly BindableProperty ContentProperty = Prop.Part<RadExpander, View>(nameof(Content));
 
@@ -22,12 +20,7 @@ namespace Telerik.XamarinForms.Primitives
             set => SetValue(IsExpandedProperty, value);
         }
 
-        public string HeaderText
-        {
-            get => (string)GetValue(HeaderTextProperty);
-            set => SetValue(HeaderTextProperty, value);
-        }
-
+        public string HeaderText { get; set; }
         public ExpanderHeaderLocation HeaderLocation { get; set; }
 
         public ExpanderHeader Header
@@ -48,19 +41,9 @@ namespace Telerik.XamarinForms.Primitives
             IsExpanded = !IsExpanded;
         }
 
-        public override IEnumerable<Element> LogicalChildren
-        {
-            get
-            {
-                var children = new List<Element>();
-                if (Header != null) children.Add(Header);
-                if (Content != null) children.Add(Content);
-                return children;
-            }
-        }
+        public override IEnumerable<Element> LogicalChildren => Prop.Children(Header, Content);
     }
 
-    [ContentProperty(nameof(Content))]
     public class ExpanderHeader : View
     {
         public static readonly BindableProperty ContentProperty = Prop.Part<ExpanderHeader, View>(nameof(Content));
@@ -80,19 +63,13 @@ namespace Telerik.XamarinForms.Primitives
         public bool IsInNativeLayout { get; set; }
         public ExpandCollapseIndicatorLocation IndicatorLocation { get; set; }
 
-        public override IEnumerable<Element> LogicalChildren
-        {
-            get { return Content != null ? new Element[] { Content } : new Element[0]; }
-        }
+        public override IEnumerable<Element> LogicalChildren => Prop.Children(Content);
     }
 
     [ContentProperty(nameof(Content))]
     public class RadBorder : View
     {
         public static readonly BindableProperty ContentProperty = Prop.Part<RadBorder, View>(nameof(Content));
-        public static readonly BindableProperty BorderThicknessProperty = Prop.Of<RadBorder, Thickness>(nameof(BorderThickness));
-        public static readonly BindableProperty CornerRadiusProperty = Prop.Of<RadBorder, Thickness>(nameof(CornerRadius));
-        public static readonly BindableProperty BorderColorProperty = Prop.Of<RadBorder, Color>(nameof(BorderColor));
 
         public View Content
         {
@@ -100,35 +77,16 @@ namespace Telerik.XamarinForms.Primitives
             set => SetValue(ContentProperty, value);
         }
 
-        public Thickness BorderThickness
-        {
-            get => (Thickness)GetValue(BorderThicknessProperty);
-            set => SetValue(BorderThicknessProperty, value);
-        }
+        public Thickness BorderThickness { get; set; }
+        public Thickness CornerRadius { get; set; }
+        public Color BorderColor { get; set; }
 
-        public Thickness CornerRadius
-        {
-            get => (Thickness)GetValue(CornerRadiusProperty);
-            set => SetValue(CornerRadiusProperty, value);
-        }
-
-        public Color BorderColor
-        {
-            get => (Color)GetValue(BorderColorProperty);
-            set => SetValue(BorderColorProperty, value);
-        }
-
-        public override IEnumerable<Element> LogicalChildren
-        {
-            get { return Content != null ? new Element[] { Content } : new Element[0]; }
-        }
+        public override IEnumerable<Element> LogicalChildren => Prop.Children(Content);
     }
 
     public class RadCheckBox : View
     {
         public static readonly BindableProperty IsCheckedProperty = Prop.Of<RadCheckBox, bool?>(nameof(IsChecked), false, BindingMode.TwoWay);
-        public static readonly BindableProperty CheckedColorProperty = Prop.Of<RadCheckBox, Color>(nameof(CheckedColor));
-        public static readonly BindableProperty IndeterminateColorProperty = Prop.Of<RadCheckBox, Color>(nameof(IndeterminateColor));
 
         public bool? IsChecked
         {
@@ -136,16 +94,7 @@ namespace Telerik.XamarinForms.Primitives
             set => SetValue(IsCheckedProperty, value);
         }
 
-        public Color CheckedColor
-        {
-            get => (Color)GetValue(CheckedColorProperty);
-            set => SetValue(CheckedColorProperty, value);
-        }
-
-        public Color IndeterminateColor
-        {
-            get => (Color)GetValue(IndeterminateColorProperty);
-            set => SetValue(IndeterminateColorProperty, value);
-        }
+        public Color CheckedColor { get; set; }
+        public Color IndeterminateColor { get; set; }
     }
 }

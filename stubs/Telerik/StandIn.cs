@@ -1,4 +1,5 @@
 // Stand-in for Telerik UI for Xamarin: internal helpers shared by the stand-in types (not part of the Telerik API).
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
@@ -13,7 +14,7 @@ namespace Telerik.XamarinForms
             return BindableProperty.Create(name, typeof(TValue), typeof(TOwner), defaultValue, mode, changed);
         }
 
-        // A BindableProperty holding a part (axis, ranges...) that becomes a logical child of its owner.
+        // A BindableProperty holding a part (axis, ranges, content...) that becomes a logical child of its owner.
         public static BindableProperty Part<TOwner, TValue>(string name) where TValue : Element
         {
             return BindableProperty.Create(name, typeof(TValue), typeof(TOwner), null, BindingMode.OneWay,
@@ -27,9 +28,21 @@ namespace Telerik.XamarinForms
             if (newChild != null)
                 newChild.Parent = owner;
         }
+
+        // An element's logical children: the given parts that are set, and the items of the given lists, in order.
+        public static IEnumerable<Element> Children(params object[] parts)
+        {
+            var children = new List<Element>();
+            foreach (object part in parts)
+            {
+                if (part is Element element) children.Add(element);
+                else if (part is IEnumerable<Element> list) children.AddRange(list);
+            }
+            return children;
+        }
     }
 
-    // A list whose items become logical children (Parent = owner) of the element holding it.
+    // A list whose items become logical children (Parent = owner) of the element holding it (the app only adds to it).
     internal sealed class ChildList<T> : Collection<T> where T : Element
     {
         private readonly Element owner;
@@ -43,27 +56,6 @@ namespace Telerik.XamarinForms
         {
             base.InsertItem(index, item);
             Prop.Adopt(owner, null, item);
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            T old = this[index];
-            base.SetItem(index, item);
-            Prop.Adopt(owner, old, item);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            T old = this[index];
-            base.RemoveItem(index);
-            Prop.Adopt(owner, old, null);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (T item in this)
-                Prop.Adopt(owner, item, null);
-            base.ClearItems();
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Forms: Application (Current, MainPage, Resources, modal stack, lifecycle, shown pages).
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
@@ -30,7 +29,6 @@ namespace Xamarin.Forms
             {
                 if (value == null) throw new ArgumentNullException(nameof(value));
                 if (ReferenceEquals(mainPage, value)) return;
-                OnPropertyChanging(nameof(MainPage));
                 mainPage = value;
                 value.Parent = this;
                 OnPropertyChanged(nameof(MainPage));
@@ -47,10 +45,6 @@ namespace Xamarin.Forms
                 OnPropertyChanged(nameof(Resources));
             }
         }
-
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-
-        public Task SavePropertiesAsync() => Task.CompletedTask;
 
         internal List<Page> ModalPages { get; } = new List<Page>();
 

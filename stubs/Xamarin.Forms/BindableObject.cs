@@ -7,43 +7,37 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay, OneWay }
 
     public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
 
     public sealed class BindableProperty
     {
-        BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue,
-            BindingMode defaultBindingMode, BindingPropertyChangedDelegate propertyChanged, bool attached)
+        BindableProperty(string propertyName, Type returnType, object defaultValue,
+            BindingMode defaultBindingMode, BindingPropertyChangedDelegate propertyChanged)
         {
             PropertyName = propertyName;
             ReturnType = returnType;
-            DeclaringType = declaringType;
             if (defaultValue == null && returnType.IsValueType && Nullable.GetUnderlyingType(returnType) == null)
                 defaultValue = Activator.CreateInstance(returnType);
             DefaultValue = defaultValue;
             DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode;
             PropertyChanged = propertyChanged;
-            IsAttached = attached;
         }
 
         public string PropertyName { get; }
         public Type ReturnType { get; }
-        public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
         internal BindingPropertyChangedDelegate PropertyChanged { get; }
-        internal bool IsAttached { get; }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
             BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, propertyChanged, false);
+            => new BindableProperty(propertyName, returnType, defaultValue, defaultBindingMode, propertyChanged);
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
             BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, propertyChanged, true);
-
-        public override string ToString() => DeclaringType.Name + "." + PropertyName;
+            => new BindableProperty(propertyName, returnType, defaultValue, defaultBindingMode, propertyChanged);
     }
 
     public class BindableObject : INotifyPropertyChanged
@@ -59,8 +53,6 @@ namespace Xamarin.Forms
         bool contextIsExplicit;
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
-        public event EventHandler BindingContextChanged;
 
         public object BindingContext
         {
@@ -74,17 +66,6 @@ namespace Xamarin.Forms
         {
             if (property == null) throw new ArgumentNullException(nameof(property));
             return values.TryGetValue(property, out var v) ? v : property.DefaultValue;
-        }
-
-        public bool IsSet(BindableProperty property) => values.ContainsKey(property);
-
-        public void ClearValue(BindableProperty property)
-        {
-            if (!values.ContainsKey(property)) return;
-            var old = GetValue(property);
-            values.Remove(property);
-            styleValues.Remove(property);
-            Changed(property, old, property.DefaultValue, true);
         }
 
         public void SetValue(BindableProperty property, object value)
@@ -118,19 +99,22 @@ namespace Xamarin.Forms
 
         internal void ClearStyleValue(BindableProperty property)
         {
-            if (styleValues.Contains(property)) ClearValue(property);
+            if (!styleValues.Contains(property)) return;
+            var old = GetValue(property);
+            values.Remove(property);
+            styleValues.Remove(property);
+            Changed(property, old, property.DefaultValue, true);
         }
 
         void Changed(BindableProperty property, object old, object value, bool writeBack)
         {
-            OnPropertyChanging(property.PropertyName);
             if (writeBack && bindings.TryGetValue(property, out var expr)) expr.WriteBack(value);
             OnPropertyChanged(property.PropertyName);
             property.PropertyChanged?.Invoke(this, old, value);
             if (property == BindingContextProperty) OnBindingContextChanged();
         }
 
-        public void SetBinding(BindableProperty targetProperty, BindingBase binding)
+        public void SetBinding(BindableProperty targetProperty, Binding binding)
         {
             if (targetProperty == null) throw new ArgumentNullException(nameof(targetProperty));
             if (binding == null) throw new ArgumentNullException(nameof(binding));
@@ -148,9 +132,6 @@ namespace Xamarin.Forms
                 bindings.Remove(property);
             }
         }
-
-        internal BindingBase GetBinding(BindableProperty property)
-            => bindings.TryGetValue(property, out var e) ? e.Binding : null;
 
         public static void SetInheritedBindingContext(BindableObject bindable, object value)
         {
@@ -180,7 +161,6 @@ namespace Xamarin.Forms
         {
             foreach (var kv in new List<KeyValuePair<BindableProperty, BindingExpression>>(bindings))
                 if (kv.Key != BindingContextProperty) kv.Value.Apply();
-            BindingContextChanged?.Invoke(this, EventArgs.Empty);
         }
 
         // Re-applies bindings whose source depends on the ancestors (RelativeSource), here and below.
@@ -200,16 +180,11 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
-
     }
 
     public static class BindableObjectExtensions
     {
-        public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path,
-            BindingMode mode = BindingMode.Default, IValueConverter converter = null, string stringFormat = null)
-            => self.SetBinding(targetProperty, new Binding(path, mode, converter, null, stringFormat));
+        public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path)
+            => self.SetBinding(targetProperty, new Binding(path));
     }
 }

@@ -12,8 +12,6 @@ namespace Xamarin.Forms
         Element parent;
 
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
-        public string ClassId { get; set; }
 
         public Element Parent
         {
@@ -21,21 +19,12 @@ namespace Xamarin.Forms
             set
             {
                 if (ReferenceEquals(parent, value)) return;
-                OnParentSet(value);
+                parent = value;
+                SetInheritedBindingContext(this, value?.BindingContext);
+                OnAttached();
+                OnPropertyChanged(nameof(Parent));
             }
         }
-
-        void OnParentSet(Element value)
-        {
-            OnPropertyChanging(nameof(Parent));
-            parent = value;
-            SetInheritedBindingContext(this, value?.BindingContext);
-            OnParentSet();
-            OnAttached();
-            OnPropertyChanged(nameof(Parent));
-        }
-
-        protected virtual void OnParentSet() { }
 
         // Called on this element and its descendants when the ancestor chain changed.
         internal virtual void OnAttached()
@@ -95,20 +84,12 @@ namespace Xamarin.Forms
             return false;
         }
 
-        // Adds or removes a child's parent link (helper for collections and Content properties).
-        internal void Adopt(Element child) { if (child != null) child.Parent = this; }
-        internal void Release(Element child) { if (child != null && ReferenceEquals(child.Parent, this)) child.Parent = null; }
-    }
-
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused)
+        // Replaces a single child (Content-style properties): releases the old one, adopts the new one.
+        internal void SwapChild(Element oldChild, Element newChild)
         {
-            VisualElement = visualElement;
-            IsFocused = isFocused;
+            if (oldChild != null && ReferenceEquals(oldChild.Parent, this)) oldChild.Parent = null;
+            if (newChild != null) newChild.Parent = this;
         }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
     }
 
     public class VisualElement : Element
@@ -118,17 +99,13 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create(nameof(MinimumWidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
-        public static readonly BindableProperty BackgroundProperty = BindableProperty.Create(nameof(Background), typeof(Brush), typeof(VisualElement), null);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(VisualElement), null,
             propertyChanged: (b, o, n) => ((VisualElement)b).UpdateStyle());
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create(nameof(InputTransparent), typeof(bool), typeof(VisualElement), false);
 
         ResourceDictionary resources;
@@ -139,21 +116,16 @@ namespace Xamarin.Forms
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
-        public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
         public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
-        public Brush Background { get => (Brush)GetValue(BackgroundProperty); set => SetValue(BackgroundProperty, value); }
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
-        public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
         public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
         public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
-        public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
         public bool InputTransparent { get => (bool)GetValue(InputTransparentProperty); set => SetValue(InputTransparentProperty, value); }
 
         // No renderer measures anything: the size is the request, else a phone-sized screen.
         public double Width => WidthRequest >= 0 ? WidthRequest : 360;
-        public double Height => HeightRequest >= 0 ? HeightRequest : 640;
 
         public ResourceDictionary Resources
         {
@@ -168,20 +140,18 @@ namespace Xamarin.Forms
 
         internal bool HasResources => resources != null;
 
-        public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
+        public event EventHandler Unfocused;
 
         public bool Focus()
         {
             SetValue(IsFocusedProperty, true);
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
         }
 
         public void Unfocus()
         {
             SetValue(IsFocusedProperty, false);
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+            Unfocused?.Invoke(this, EventArgs.Empty);
         }
 
         internal override void OnAttached()
@@ -190,8 +160,8 @@ namespace Xamarin.Forms
             base.OnAttached();
         }
 
-        // Re-resolves the implicit styles of this element and its descendants (public for the XAML loader).
-        public void ApplyImplicitStyles()
+        // Re-resolves the implicit styles of this element and its descendants.
+        internal void ApplyImplicitStyles()
         {
             UpdateStyle();
             foreach (var child in new List<Element>(LogicalChildren))
@@ -205,10 +175,9 @@ namespace Xamarin.Forms
             var old = appliedStyle;
             appliedStyle = style;
             if (old != null)
-                foreach (var s in old.AllSetters()) ClearStyleValue(s.Property);
+                foreach (var s in old.Setters) ClearStyleValue(s.Property);
             if (style != null)
-                foreach (var s in style.AllSetters())
-                    if (s.Property != null) SetStyleValue(s.Property, s.Value);
+                foreach (var s in style.Setters) SetStyleValue(s.Property, s.Value);
         }
 
         Style FindImplicitStyle()
@@ -248,7 +217,6 @@ namespace Xamarin.Forms
             {
                 base.InsertItem(index, item);
                 if (item is Element e) e.Parent = owner;
-                else if (item is BindableObject b) BindableObject.SetInheritedBindingContext(b, owner.BindingContext);
             }
 
             protected override void RemoveItem(int index)
@@ -327,7 +295,6 @@ namespace Xamarin.Forms.Internals
         }
 
         public static void SetNameScope(BindableObject bindable, INameScope value) => bindable.nameScope = value;
-        public static INameScope GetNameScope(BindableObject bindable) => bindable.nameScope;
     }
 
     public static class EnumerableExtensions
@@ -335,19 +302,6 @@ namespace Xamarin.Forms.Internals
         public static void ForEach<T>(this IEnumerable<T> enumeration, Action<T> action)
         {
             foreach (var item in enumeration) action(item);
-        }
-    }
-}
-
-namespace Xamarin.Forms
-{
-    static class ElementChildHelpers
-    {
-        // Replaces a single child (Content-style properties): releases the old one, adopts the new one.
-        internal static void SwapChild(this Element owner, Element oldChild, Element newChild)
-        {
-            owner.Release(oldChild);
-            owner.Adopt(newChild);
         }
     }
 }

@@ -9,17 +9,6 @@ namespace Xamarin.Essentials
     public static class MainThread
     {
         public static void BeginInvokeOnMainThread(Action action) => StandInPlatform.RunOnUiThread(action);
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            var tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            BeginInvokeOnMainThread(() =>
-            {
-                try { action(); tcs.SetResult(true); }
-                catch (Exception ex) { tcs.SetException(ex); }
-            });
-            return tcs.Task;
-        }
     }
 
     public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
@@ -52,11 +41,6 @@ namespace Xamarin.Essentials
         public static bool Remove(string key)
         {
             lock (gate) return values.Remove(key);
-        }
-
-        public static void RemoveAll()
-        {
-            lock (gate) values.Clear();
         }
     }
 }

@@ -5,14 +5,7 @@ using System.Reflection;
 
 namespace Xamarin.Forms
 {
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class DependencyAttribute : Attribute
-    {
-        public DependencyAttribute(Type implementorType) { Implementor = implementorType; }
-        internal Type Implementor { get; }
-    }
+    public enum DependencyFetchTarget { GlobalInstance }
 
     public static class DependencyService
     {
@@ -23,15 +16,6 @@ namespace Xamarin.Forms
         public static void Register<T>() where T : class => Register(typeof(T), typeof(T));
 
         public static void Register<T, TImpl>() where T : class where TImpl : class, T => Register(typeof(T), typeof(TImpl));
-
-        public static void RegisterSingleton<T>(T instance) where T : class
-        {
-            lock (gate)
-            {
-                registrations[typeof(T)] = instance.GetType();
-                instances[typeof(T)] = instance;
-            }
-        }
 
         static void Register(Type service, Type impl)
         {
@@ -50,21 +34,14 @@ namespace Xamarin.Forms
                 if (!registrations.TryGetValue(typeof(T), out impl)) return null;
                 if (impl.IsInterface || impl.IsAbstract || impl.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) == null)
                     return null;
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance)
-                {
-                    if (instances.TryGetValue(typeof(T), out var existing)) return (T)existing;
-                    // Created inside the lock so that two threads get the same singleton; nested Gets re-enter.
-                    var created = (T)Activator.CreateInstance(impl, true);
-                    if (instances.TryGetValue(typeof(T), out existing)) return (T)existing;
-                    instances[typeof(T)] = created;
-                    return created;
-                }
+                if (instances.TryGetValue(typeof(T), out var existing)) return (T)existing;
+                // Created inside the lock so that two threads get the same singleton; nested Gets re-enter.
+                var created = (T)Activator.CreateInstance(impl, true);
+                if (instances.TryGetValue(typeof(T), out existing)) return (T)existing;
+                instances[typeof(T)] = created;
+                return created;
             }
-            return (T)Activator.CreateInstance(impl, true);
         }
-
-        public static T Resolve<T>(DependencyFetchTarget fallbackFetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
-            => Get<T>(fallbackFetchTarget);
     }
 
     public static class MessagingCenter
@@ -75,7 +52,6 @@ namespace Xamarin.Forms
             public string Message;
             public Type SenderType;
             public Type ArgsType;
-            public object Source;
             public Action<object, object> Callback;
         }
 
@@ -88,11 +64,11 @@ namespace Xamarin.Forms
         public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
             => Deliver(sender, message, typeof(TSender), typeof(TArgs), args);
 
-        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), null, source, (s, a) => callback((TSender)s));
+        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback) where TSender : class
+            => Add(subscriber, message, typeof(TSender), null, (s, a) => callback((TSender)s));
 
-        public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), typeof(TArgs), source, (s, a) => callback((TSender)s, (TArgs)a));
+        public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback) where TSender : class
+            => Add(subscriber, message, typeof(TSender), typeof(TArgs), (s, a) => callback((TSender)s, (TArgs)a));
 
         public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
             => Remove(subscriber, message, typeof(TSender), null);
@@ -100,7 +76,7 @@ namespace Xamarin.Forms
         public static void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class
             => Remove(subscriber, message, typeof(TSender), typeof(TArgs));
 
-        static void Add(object subscriber, string message, Type senderType, Type argsType, object source, Action<object, object> callback)
+        static void Add(object subscriber, string message, Type senderType, Type argsType, Action<object, object> callback)
         {
             if (subscriber == null) throw new ArgumentNullException(nameof(subscriber));
             if (callback == null) throw new ArgumentNullException(nameof(callback));
@@ -108,7 +84,7 @@ namespace Xamarin.Forms
                 subscriptions.Add(new Subscription
                 {
                     Subscriber = new WeakReference(subscriber), Message = message, SenderType = senderType,
-                    ArgsType = argsType, Source = source, Callback = callback
+                    ArgsType = argsType, Callback = callback
                 });
         }
 
@@ -126,8 +102,7 @@ namespace Xamarin.Forms
             lock (gate)
             {
                 subscriptions.RemoveAll(s => !s.Subscriber.IsAlive);
-                matching = subscriptions.FindAll(s => s.Message == message && s.SenderType == senderType && s.ArgsType == argsType
-                    && (s.Source == null || ReferenceEquals(s.Source, sender)));
+                matching = subscriptions.FindAll(s => s.Message == message && s.SenderType == senderType && s.ArgsType == argsType);
             }
             foreach (var s in matching)
             {
@@ -142,45 +117,19 @@ namespace Xamarin.Forms
     {
         public const string iOS = "iOS";
         public const string Android = "Android";
-        public const string UWP = "UWP";
-        public const string macOS = "macOS";
-        public const string GTK = "GTK";
-        public const string Tizen = "Tizen";
-        public const string WPF = "WPF";
 
         public static string RuntimePlatform => StandInPlatform.RuntimePlatform;
 
-        public static TargetIdiom Idiom => TargetIdiom.Phone;
-
-        public static void BeginInvokeOnMainThread(Action action) => StandInPlatform.RunOnUiThread(action);
-
         // Android's sizes in sp.
-        public static double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes = false)
+        public static double GetNamedSize(NamedSize size, Type targetElementType)
         {
             switch (size)
             {
-                case NamedSize.Micro: return 10;
                 case NamedSize.Small: return 14;
                 case NamedSize.Medium: return 17;
                 case NamedSize.Large: return 22;
-                case NamedSize.Body: return 16;
-                case NamedSize.Header: return 96;
-                case NamedSize.Title: return 24;
-                case NamedSize.Subtitle: return 16;
-                case NamedSize.Caption: return 12;
                 default: return 14;
             }
         }
-
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
-
-        public static void StartTimer(TimeSpan interval, Func<bool> callback)
-        {
-            System.Threading.Timer timer = null;
-            timer = new System.Threading.Timer(_ =>
-                BeginInvokeOnMainThread(() => { if (!callback()) timer.Dispose(); }), null, interval, interval);
-        }
     }
-
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
 }

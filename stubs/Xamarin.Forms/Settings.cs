@@ -6,11 +6,8 @@ namespace Plugin.Settings.Abstractions
 {
     public interface ISettings
     {
-        string GetValueOrDefault(string key, string defaultValue, string fileName = null);
-        bool AddOrUpdateValue(string key, string value, string fileName = null);
-        void Remove(string key, string fileName = null);
-        bool Contains(string key, string fileName = null);
-        void Clear(string fileName = null);
+        string GetValueOrDefault(string key, string defaultValue);
+        bool AddOrUpdateValue(string key, string value);
     }
 }
 
@@ -25,20 +22,16 @@ namespace Plugin.Settings
             readonly object gate = new object();
             readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-            public string GetValueOrDefault(string key, string defaultValue, string fileName = null)
+            public string GetValueOrDefault(string key, string defaultValue)
             {
                 lock (gate) return values.TryGetValue(key, out var v) ? v : defaultValue;
             }
 
-            public bool AddOrUpdateValue(string key, string value, string fileName = null)
+            public bool AddOrUpdateValue(string key, string value)
             {
                 lock (gate) values[key] = value;
                 return true;
             }
-
-            public void Remove(string key, string fileName = null) { lock (gate) values.Remove(key); }
-            public bool Contains(string key, string fileName = null) { lock (gate) return values.ContainsKey(key); }
-            public void Clear(string fileName = null) { lock (gate) values.Clear(); }
         }
     }
 }

@@ -29,7 +29,7 @@ namespace SymeVex.Tests
                 string list = AppSession.After(output, "select 1");
                 Assert.Contains("toolbar: [Clear All]", list);
                 Assert.Contains("row #1*: Bin 1B is below its low level (22%).", list);
-                Assert.Contains("row #2: Bin 1A was filled.", list);
+                Assert.Contains("row #2 (bold): Bin 1A was filled.", list);                  // still unread
                 Assert.Contains("[bell (1)]", AppSession.After(output, "show"));
                 Assert.Contains("alert: Message: This action will mark all notifications as read. Do you want to proceed? [OK] [Cancel]",
                     AppSession.After(output, "tap Clear All"));

@@ -24,13 +24,6 @@ namespace Xamarin.Forms.Xaml
             XamlLoader.Load(view, xaml);
             return view;
         }
-
-        public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
-        {
-            if (view == null) throw new ArgumentNullException(nameof(view));
-            XamlLoader.Load(view, xaml);
-            return view;
-        }
     }
 
     public class XamlParseException : Exception
@@ -38,9 +31,7 @@ namespace Xamarin.Forms.Xaml
         public XamlParseException(string message) : base(message) { }
         public XamlParseException(string message, Exception innerException) : base(message, innerException) { }
         public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
-            : base(Position(xmlInfo) + message, innerException) { XmlInfo = xmlInfo; }
-
-        public IXmlLineInfo XmlInfo { get; }
+            : base(Position(xmlInfo) + message, innerException) { }
 
         static string Position(IXmlLineInfo li) => li != null && li.HasLineInfo() ? "Position " + li.LineNumber + ":" + li.LinePosition + ". " : "";
     }
@@ -84,7 +75,7 @@ namespace Xamarin.Forms.Xaml
                 using (var reader = XmlReader.Create(new StringReader(text)))
                 {
                     reader.MoveToContent();
-                    return reader.GetAttribute("Class", XamlLoader.X2009) ?? reader.GetAttribute("Class", XamlLoader.X2006);
+                    return reader.GetAttribute("Class", XamlLoader.X2009);
                 }
             }
             catch (XmlException) { return null; }
@@ -96,10 +87,6 @@ namespace Xamarin.Forms.Xaml
     {
         internal const string XfNs = "http://xamarin.com/schemas/2014/forms";
         internal const string X2009 = "http://schemas.microsoft.com/winfx/2009/xaml";
-        internal const string X2006 = "http://schemas.microsoft.com/winfx/2006/xaml";
-
-        // Returned by {OnPlatform} with no value for this platform: the property is left alone.
-        internal static readonly object Unset = new object();
 
         readonly object root;               // the x:Class instance: event handlers live here
         readonly INameScope nameScope;
@@ -123,8 +110,8 @@ namespace Xamarin.Forms.Xaml
             if (view is VisualElement ve) ve.ApplyImplicitStyles();   // the page's own and its children's implicit styles
         }
 
-        static bool IsX(string ns) => ns == X2009 || ns == X2006;
-        static XAttribute XAttr(XElement el, string name) => el.Attribute(XName.Get(name, X2009)) ?? el.Attribute(XName.Get(name, X2006));
+        static bool IsX(string ns) => ns == X2009;
+        static XAttribute XAttr(XElement el, string name) => el.Attribute(XName.Get(name, X2009));
         static bool IsPropertyElement(XElement el) => el.Name.LocalName.IndexOf('.') > 0;
 
         static string Text(XElement el)
@@ -138,24 +125,11 @@ namespace Xamarin.Forms.Xaml
         object CreateObject(XElement el)
         {
             string ns = el.Name.NamespaceName, local = el.Name.LocalName;
-            if (IsX(ns))
-            {
-                switch (local)
-                {
-                    case "Null": return null;
-                    case "Static": return StaticMember(RequiredAttr(el, "Member"), el);
-                    case "Type": return ResolveTypeName(RequiredAttr(el, "TypeName"), el);
-                    case "Reference": return FindName(RequiredAttr(el, "Name"), el);
-                }
-                return ConvertString(Text(el), ResolveType(ns, local, el, null), el, null);
-            }
             if (ns == XfNs)
             {
                 switch (local)
                 {
-                    case "StaticResource":
-                    case "DynamicResource":
-                        return LookupResource(RequiredAttr(el, "Key"), el);
+                    case "StaticResource": return LookupResource(RequiredAttr(el, "Key"), el);
                     case "DataTemplate": return CreateDataTemplate(el);
                     case "Style": return CreateStyle(el);
                     case "ResourceDictionary": return CreateResourceDictionary(el);
@@ -165,10 +139,10 @@ namespace Xamarin.Forms.Xaml
             Type type = ResolveType(ns, local, el, TypeArguments(el));
             string text = Text(el);
             if (!el.HasElements && text.Length > 0 && ContentPropertyName(type) == null)
-                return ConvertString(text, type, el, null);
+                return Convert(text, type, el);
 
             object obj;
-            XElement args = el.Element(XName.Get("Arguments", X2009)) ?? el.Element(XName.Get("Arguments", X2006));
+            XElement args = el.Element(XName.Get("Arguments", X2009));
             try
             {
                 obj = args != null ? Construct(type, args.Elements().Select(CreateObject).ToArray(), el)
@@ -186,7 +160,7 @@ namespace Xamarin.Forms.Xaml
 
             Populate(obj, el);
             if (IsOnPlatform(type)) ConvertOnValues(obj, type.GetGenericArguments()[0], el);
-            if (obj is IMarkupExtension me) obj = me.ProvideValue(ServiceProvider.Instance);
+            if (obj is IMarkupExtension me) obj = me.ProvideValue(null);
             return obj;
         }
 
@@ -199,7 +173,7 @@ namespace Xamarin.Forms.Xaml
                 var converted = new object[args.Length];
                 bool ok = true;
                 for (int i = 0; i < args.Length && ok; i++)
-                    ok = TryConvert(args[i], ps[i].ParameterType, el, null, out converted[i]);
+                    ok = TryConvert(args[i], ps[i].ParameterType, el, out converted[i]);
                 if (ok) return ctor.Invoke(converted);
             }
             throw new XamlParseException("No constructor of " + type.FullName + " takes the " + args.Length + " x:Arguments given", el);
@@ -232,13 +206,6 @@ namespace Xamarin.Forms.Xaml
                     else AddContent(obj, el, child);
                 }
 
-                string text = Text(el);
-                if (!el.HasElements && text.Length > 0)
-                {
-                    Member content = ContentMember(obj, el);
-                    if (content == null) throw new XamlParseException("Text content is not allowed in <" + el.Name.LocalName + ">", el);
-                    SetMember(obj, content, text, el);
-                }
             }
             finally
             {
@@ -258,13 +225,6 @@ namespace Xamarin.Forms.Xaml
             try { nameScope.RegisterName(name, obj); }
             catch (ArgumentException ex) { throw new XamlParseException(ex.Message, el, ex); }
             if (obj is Element e && string.IsNullOrEmpty(e.StyleId)) e.StyleId = name;
-        }
-
-        object FindName(string name, XElement el)
-        {
-            object found = nameScope.FindByName(name);
-            if (found == null) throw new XamlParseException("Can not find the object referenced by `" + name + "`", el);
-            return found;
         }
 
         static string RequiredAttr(XElement el, string name)
@@ -319,56 +279,24 @@ namespace Xamarin.Forms.Xaml
                 throw new XamlParseException("No property or bindable property found for '" + local + "' on " + obj.GetType().FullName, propEl);
 
             var children = propEl.Elements().ToList();
-            if (typeof(ResourceDictionary).IsAssignableFrom(m.ValueType)
-                && !(children.Count == 1 && children[0].Name.NamespaceName == XfNs && children[0].Name.LocalName == "ResourceDictionary"))
-            {
-                // <X.Resources> holding entries directly: add them to the existing dictionary.
-                var rd = (ResourceDictionary)m.GetValue(obj);
-                ancestors.Add(rd);
-                try { foreach (XElement child in children) AddResource(rd, child); }
-                finally { ancestors.RemoveAt(ancestors.Count - 1); }
-                return;
-            }
-            if (children.Count == 0)
-            {
-                SetMember(obj, m, Text(propEl), propEl);        // element text is literal (markup only in attributes)
-                return;
-            }
             foreach (XElement child in children)
                 AssignOrAdd(obj, m, CreateObject(child), child, children.Count > 1);
         }
 
         void AddContent(object obj, XElement el, XElement child)
         {
-            if (obj is ResourceDictionary rd)
-            {
-                AddResource(rd, child);
-                return;
-            }
             Member content = ContentMember(obj, el);
-            object value = CreateObject(child);
-            if (content != null)
-            {
-                AssignOrAdd(obj, content, value, child, el.Elements().Count(c => !IsPropertyElement(c)) > 1);
-                return;
-            }
-            if (TryAddToCollection(obj, value, child)) return;
-            throw new XamlParseException(obj.GetType().FullName + " has no content property for <" + child.Name.LocalName + ">", child);
+            if (content == null) throw new XamlParseException(obj.GetType().FullName + " has no content property for <" + child.Name.LocalName + ">", child);
+            AssignOrAdd(obj, content, CreateObject(child), child, el.Elements().Count(c => !IsPropertyElement(c)) > 1);
         }
 
         // A value for a property: collections (get-only or not matching the value) get the value added, others are set.
         void AssignOrAdd(object obj, Member m, object value, XElement el, bool several)
         {
-            if (value == Unset) return;
             bool assignable = value == null ? !m.ValueType.IsValueType : IsAssignableOrConvertible(value, m.ValueType);
             if (IsCollection(m.ValueType) && (several || !assignable || !m.CanWrite))
             {
                 object collection = m.GetValue(obj);
-                if (collection == null && m.CanWrite && !m.ValueType.IsAbstract && !m.ValueType.IsInterface)
-                {
-                    collection = Activator.CreateInstance(m.ValueType);
-                    SetMember(obj, m, collection, el);
-                }
                 if (collection != null && TryAddToCollection(collection, value, el)) return;
                 throw new XamlParseException("Cannot add " + Describe(value) + " to " + m.Name, el);
             }
@@ -376,7 +304,7 @@ namespace Xamarin.Forms.Xaml
             SetMember(obj, m, value, el);
         }
 
-        bool IsAssignableOrConvertible(object value, Type type) => type.IsInstanceOfType(value) || TryConvert(value, type, null, null, out _);
+        bool IsAssignableOrConvertible(object value, Type type) => type.IsInstanceOfType(value) || TryConvert(value, type, null, out _);
 
         bool TryAddToCollection(object collection, object value, XElement el)
         {
@@ -386,14 +314,9 @@ namespace Xamarin.Forms.Xaml
                 MethodInfo add = FindAdd(collection.GetType(), itemType);
                 if (add != null)
                 {
-                    add.Invoke(collection, new[] { Convert(value, itemType, el, null) });
+                    add.Invoke(collection, new[] { Convert(value, itemType, el) });
                     return true;
                 }
-            }
-            if (collection is IList list)
-            {
-                list.Add(value);
-                return true;
             }
             return false;
         }
@@ -408,7 +331,7 @@ namespace Xamarin.Forms.Xaml
 
         internal static Type CollectionItemType(Type type)
         {
-            if (type == typeof(string) || typeof(ResourceDictionary).IsAssignableFrom(type)) return null;
+            if (type == typeof(string)) return null;
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(ICollection<>)) return type.GetGenericArguments()[0];
             foreach (Type iface in type.IsInterface ? type.GetInterfaces().Concat(new[] { type }) : type.GetInterfaces())
                 if (iface.IsGenericType && iface.GetGenericTypeDefinition() == typeof(ICollection<>)) return iface.GetGenericArguments()[0];
@@ -453,12 +376,7 @@ namespace Xamarin.Forms.Xaml
             if (owner != null && target is BindableObject)
             {
                 BindableProperty bp = FindBindableProperty(owner, name);
-                if (bp != null)
-                {
-                    MethodInfo getter = owner.GetMethod("Get" + name, BindingFlags.Public | BindingFlags.Static);
-                    Type vt = getter != null && getter.GetParameters().Length == 1 && getter.ReturnType != typeof(void) ? getter.ReturnType : bp.ReturnType;
-                    return new Member { Name = owner.Name + "." + name, Property = bp, ValueType = vt };
-                }
+                if (bp != null) return new Member { Name = owner.Name + "." + name, Property = bp, ValueType = bp.ReturnType };
             }
             return null;
         }
@@ -475,8 +393,6 @@ namespace Xamarin.Forms.Xaml
             {
                 FieldInfo f = t.GetField(name + "Property", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
                 if (f != null && typeof(BindableProperty).IsAssignableFrom(f.FieldType)) return (BindableProperty)f.GetValue(null);
-                PropertyInfo p = t.GetProperty(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                if (p != null && typeof(BindableProperty).IsAssignableFrom(p.PropertyType)) return (BindableProperty)p.GetValue(null);
             }
             return null;
         }
@@ -493,10 +409,9 @@ namespace Xamarin.Forms.Xaml
 
         void SetMember(object target, Member m, object value, IXmlLineInfo li)
         {
-            if (value == Unset) return;
             try
             {
-                if (value is BindingBase binding && !typeof(BindingBase).IsAssignableFrom(m.ValueType))
+                if (value is Binding binding && m.ValueType != typeof(Binding))
                 {
                     if (m.Property != null)
                     {
@@ -506,7 +421,7 @@ namespace Xamarin.Forms.Xaml
                     if (m.ValueType != typeof(object))
                         throw new XamlParseException("Cannot bind " + m.Name + ": it is not a bindable property", li);
                 }
-                object converted = Convert(value, m.ValueType, li, target.GetType());
+                object converted = Convert(value, m.ValueType, li);
                 if (m.Property != null)
                 {
                     ((BindableObject)target).SetValue(m.Property, converted);
@@ -515,11 +430,6 @@ namespace Xamarin.Forms.Xaml
                 if (m.Clr != null && m.Clr.GetSetMethod() != null)
                 {
                     m.Clr.SetValue(target, converted);
-                    return;
-                }
-                if (m.Clr != null && converted is ResourceDictionary source && m.Clr.GetValue(target) is ResourceDictionary existing)
-                {
-                    foreach (var kv in source) existing[kv.Key] = kv.Value;
                     return;
                 }
                 throw new XamlParseException("Property " + m.Name + " of " + target.GetType().FullName + " is read-only", li);
@@ -580,11 +490,7 @@ namespace Xamarin.Forms.Xaml
             try
             {
                 foreach (XAttribute attr in el.Attributes()) SetAttribute(rd, el, attr);
-                foreach (XElement child in el.Elements())
-                {
-                    if (IsPropertyElement(child)) ApplyPropertyElement(rd, child);
-                    else AddResource(rd, child);
-                }
+                foreach (XElement child in el.Elements()) AddResource(rd, child);
             }
             finally { ancestors.RemoveAt(ancestors.Count - 1); }
             return rd;
@@ -625,18 +531,12 @@ namespace Xamarin.Forms.Xaml
         {
             Type target = null;
             XAttribute targetAttr = el.Attribute("TargetType");
-            if (targetAttr != null) target = (Type)Convert(ParseValue(targetAttr.Value, el), typeof(Type), targetAttr, null);
+            if (targetAttr != null) target = (Type)Convert(ParseValue(targetAttr.Value, el), typeof(Type), targetAttr);
             if (target == null) throw new XamlParseException("Style needs a TargetType", el);
             var style = new Style(target);
             foreach (XAttribute attr in el.Attributes())
                 if (attr != targetAttr) SetAttribute(style, el, attr);
-            foreach (XElement child in el.Elements())
-            {
-                if (child.Name.LocalName == "Style.Setters")
-                    foreach (XElement setter in child.Elements()) style.Setters.Add(CreateSetter(setter, target));
-                else if (IsPropertyElement(child)) ApplyPropertyElement(style, child);
-                else style.Setters.Add(CreateSetter(child, target));
-            }
+            foreach (XElement child in el.Elements()) style.Setters.Add(CreateSetter(child, target));
             return style;
         }
 
@@ -657,33 +557,17 @@ namespace Xamarin.Forms.Xaml
             else bp = FindBindableProperty(targetType, propName);
             if (bp == null) throw new XamlParseException("No bindable property " + propName + " on " + targetType.FullName, el);
 
-            object value = Unset;
-            XAttribute valueAttr = el.Attribute("Value");
-            if (valueAttr != null) value = ParseValue(valueAttr.Value, el);
-            else
-            {
-                XElement holder = el.Element(el.Name.Namespace + "Setter.Value") ?? el;
-                var children = holder.Elements().ToList();
-                if (children.Count == 1) value = CreateObject(children[0]);
-                else if (children.Count == 0) value = Text(holder);
-                else throw new XamlParseException("Setter.Value takes a single value", el);
-            }
+            object value = ParseValue(RequiredAttr(el, "Value"), el);
 
-            var setter = new Setter { Property = bp };
-            if (value != Unset)
-            {
-                Type vt = bp.ReturnType;
-                if (vt == typeof(object) && dot < 0) vt = FindProperty(targetType, propName)?.PropertyType ?? vt;
-                setter.Value = value is BindingBase ? value : Convert(value, vt, el, targetType);
-            }
-            return setter;
+            Type vt = bp.ReturnType;
+            if (vt == typeof(object) && dot < 0) vt = FindProperty(targetType, propName)?.PropertyType ?? vt;
+            return new Setter { Property = bp, Value = value is Binding ? value : Convert(value, vt, el) };
         }
 
         DataTemplate CreateDataTemplate(XElement el)
         {
             var body = el.Elements().Where(c => !IsPropertyElement(c)).ToList();
-            if (body.Count == 0) return new DataTemplate();
-            if (body.Count > 1) throw new XamlParseException("A DataTemplate holds a single element", el);
+            if (body.Count != 1) throw new XamlParseException("A DataTemplate holds a single element", el);
             XElement bodyEl = body[0];
             var captured = new List<object>(ancestors);
             object owner = root;
@@ -711,15 +595,9 @@ namespace Xamarin.Forms.Xaml
         {
             var platforms = (IList<On>)onPlatform.GetType().GetProperty("Platforms").GetValue(onPlatform);
             foreach (On on in platforms)
-                if (on.Value != null && !(on.Value is BindingBase)) on.Value = Convert(on.Value, t, el, null);
+                if (on.Value != null && !(on.Value is Binding)) on.Value = Convert(on.Value, t, el);
         }
 
         static string Describe(object value) => value == null ? "null" : value.GetType().FullName;
-
-        sealed class ServiceProvider : IServiceProvider
-        {
-            public static readonly ServiceProvider Instance = new ServiceProvider();
-            public object GetService(Type serviceType) => null;
-        }
     }
 }
