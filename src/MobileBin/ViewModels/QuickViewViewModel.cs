@@ -113,8 +113,8 @@ namespace SymeVex.ViewModels
                 return;
             }
 
-            Materials?.Insert(0, new Material { MaterialName = "All Materials/Rations" });
-            Sites.Insert(0, new Site { SiteName = "All Sites/Farms" });
+            Materials = Materials?.Prepend(new Material { MaterialName = "All Materials/Rations" }).ToList();
+            Sites = Sites.Prepend(new Site { SiteName = "All Sites/Farms" }).ToList();
             BuildVesselGroupsBySite(Vessels);
             IsLoading = false;
 
