@@ -1,5 +1,6 @@
 // Test helper: starts the portal stand-in in-process and runs the app as the host starts it (README), a script on its input.
 using System.IO;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Portal;
@@ -56,6 +57,20 @@ namespace SymeVex.Tests
             Assert.True(at >= 0, "command not run: " + command + "\n" + output);
             int end = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
             return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
+        }
+
+        /// <summary>The points of a sensor's "Daily" chart: the local dates its readings fall on (the portal dates them now − ageHours),
+        /// counted at the run's start and now, as a pattern that matches either (midnight may pass in between).</summary>
+        public string ReadingDays(string sensorId, DateTime startUtc)
+        {
+            lock (Data.Sync)
+            {
+                JsonObject sensor = Data.List("vessels").SelectMany(v => v["sensors"].AsArray().OfType<JsonObject>())
+                    .Single(s => PortalData.Str(s, "sensorId") == sensorId);
+                int Days(DateTime nowUtc) => sensor["readings"].AsArray()
+                    .Select(r => nowUtc.AddHours(-PortalData.Num(r, "ageHours")).ToLocalTime().Date).Distinct().Count();
+                return $"({Days(startUtc)}|{Days(DateTime.UtcNow)})";
+            }
         }
 
         private sealed class StepReader : TextReader

@@ -12,6 +12,7 @@ namespace SymeVex.Tests
         [Fact]
         public void DetailsShowChartsPickersTempCableGaugesAndGoBackCloses()
         {
+            DateTime start = DateTime.UtcNow;
             string output = app.Run("admin", "admin123", "tap Login",
                 "tap chevron-right #3", "expand Chart", "pick 1 Distance", "tap Consumption Chart", "pick 2 All Readings", "pick 1 Mass",
                 "expand Temperature Probe Chart", "tap Go Back",
@@ -24,7 +25,7 @@ namespace SymeVex.Tests
             string distance = AppSession.After(output, "pick 1 Distance");
             Assert.Contains("Distance - Feet", distance);
             Assert.Contains("Mass | *Distance*", distance);
-            Assert.Matches(@"Daily-Tons[\s\S]*Bin 2: .*\(7 points\)", AppSession.After(output, "tap Consumption Chart"));
+            Assert.Matches($@"Daily-Tons[\s\S]*Bin 2: .*\({app.ReadingDays("s-bin-2", start)} points\)", AppSession.After(output, "tap Consumption Chart"));
             Assert.Contains("All Readings-Tons", AppSession.After(output, "pick 2 All Readings"));
             Assert.Matches(@"\*Mass\* \| Distance[\s\S]*Bin 2: .*\(14 points\)", AppSession.After(output, "pick 1 Mass"));
             string probe = AppSession.After(output, "expand Temperature Probe Chart");

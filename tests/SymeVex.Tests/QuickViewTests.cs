@@ -62,6 +62,7 @@ namespace SymeVex.Tests
         public void GroupChartsShowLastSevenDaysAndPickersSwitchSeries()
         {
             // Tank first (its list becomes [Volume]); the consumption chart is opened before the level chart.
+            DateTime start = DateTime.UtcNow;
             string output = app.Run("admin", "admin123", "tap Login",
                 "expand Chart", "tap Consumption Chart #2", "tap Chart #2", "pick 2 Distance", "pick 3 All Readings");
 
@@ -70,7 +71,7 @@ namespace SymeVex.Tests
             Assert.Matches(@"Tank 1: .*\(14 points\)", tank);
             string consumption = AppSession.After(output, "tap Consumption Chart #2");
             Assert.Contains("Daily-Tons", consumption);
-            Assert.Matches(@"Bin 1A Consumption: .*\(7 points\)", consumption);
+            Assert.Matches($@"Bin 1A Consumption: .*\({app.ReadingDays("s-bin-1a", start)} points\)", consumption);
             string level = AppSession.After(output, "tap Chart #2");
             Assert.Contains("Mass - Tons", level);
             Assert.Matches(@"Bin 1B: .*\(14 points\)", level);
