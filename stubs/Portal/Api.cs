@@ -369,7 +369,7 @@ public static class Api
 
     // ---- helpers ----
 
-    static (JsonObject Vessel, JsonObject Sensor) FindSensor(PortalData data, string sensorId)
+    public static (JsonObject Vessel, JsonObject Sensor) FindSensor(PortalData data, string sensorId)
     {
         foreach (var vessel in data.List("vessels"))
             foreach (var sensor in (vessel["sensors"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())

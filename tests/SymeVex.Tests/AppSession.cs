@@ -65,8 +65,7 @@ namespace SymeVex.Tests
         {
             lock (Data.Sync)
             {
-                JsonObject sensor = Data.List("vessels").SelectMany(v => v["sensors"].AsArray().OfType<JsonObject>())
-                    .Single(s => PortalData.Str(s, "sensorId") == sensorId);
+                JsonObject sensor = Api.FindSensor(Data, sensorId).Sensor;
                 int Days(DateTime nowUtc) => sensor["readings"].AsArray()
                     .Select(r => nowUtc.AddHours(-PortalData.Num(r, "ageHours")).ToLocalTime().Date).Distinct().Count();
                 return $"({Days(startUtc)}|{Days(DateTime.UtcNow)})";
