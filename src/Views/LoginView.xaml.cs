@@ -60,7 +60,7 @@ namespace SymeVex.Views
                     {
                         if (task.IsFaulted)
                         {
-                            ShowAlert(task.Exception.Message);
+                            ShowAlert(task.Exception.GetBaseException().Message);
                         }
                     }
                 );

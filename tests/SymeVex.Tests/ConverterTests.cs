@@ -86,13 +86,14 @@ namespace SymeVex.Tests
         }
 
         [Theory]
-        [InlineData("Amb", "65 °F")]   // rounded mean of the cables' ambient nodes
+        [InlineData("Amb", "65 °F")]   // rounded mean of the cables' ambient nodes (not of the vessel's other sensors)
         [InlineData("Avg", "60 °F")]
         [InlineData("Min", "50.5 °F")] // lowest of all cables
         [InlineData("Max", "70.5 °F")] // highest of all cables
         public void GetVesselTemperaturesCombinesTheVesselsCables(string which, string expected)
         {
-            var cables = new List<Sensor> { Cable(58.2, 50.5, 66, "64.4"), Cable(61.8, 55, 70.5, "65.8") };
+            var radar = new Sensor { SensorType = new SensorType { Type = "Radar" }, Nodes = new List<Node>() };
+            var cables = new List<Sensor> { Cable(58.2, 50.5, 66, "64.4"), radar, Cable(61.8, 55, 70.5, "65.8") };
 
             Assert.Equal(expected, Convert("QuickView.GetVesselTemperatures", cables, which));
         }
@@ -108,6 +109,7 @@ namespace SymeVex.Tests
         [Theory]
         [InlineData("64.4", "Amb", "64.4 °F")]
         [InlineData(null, "Amb", "0 °F")]   // a cable without an ambient node
+        [InlineData("", "Amb", "0 °F")]     // or without its value
         [InlineData("64.4", "Max", "66 °F")]
         public void GetNodeTemperaturesReadsOneCable(string ambient, string which, string expected)
         {

@@ -84,6 +84,52 @@ namespace SymeVex.Tests
         }
 
         [Fact]
+        public void BinsWithSeveralSensorsChartOneAverageOverTheSensorsThatHaveEachReading()
+        {
+            // Bin 1A: a second sensor 2 T above the first, a third 4 T above with only the 10 newest readings;
+            // Bin 1B: two sensors that last reported 8 days ago.
+            JsonNode saved;
+            lock (app.Data.Sync) saved = app.Data.Root["vessels"].DeepClone();
+            JsonArray Sensors(string vesselId) => app.Data.Find("vessels", "vesselId", vesselId)["sensors"].AsArray();
+            JsonObject Copy(JsonNode sensor, string id, double addMass, int readings, double addHours)
+            {
+                var copy = sensor.DeepClone().AsObject();
+                copy["sensorId"] = id;
+                copy["readings"] = new JsonArray(copy["readings"].AsArray().Take(readings).Select(r => r.DeepClone()).ToArray());
+                foreach (var r in copy["readings"].AsArray())
+                    (r["mass"], r["ageHours"]) = ((double)r["mass"] + addMass, (double)r["ageHours"] + addHours);
+                return copy;
+            }
+            string output;
+            try
+            {
+                output = app.Run("admin", "admin123", (Action)(() =>
+                {
+                    lock (app.Data.Sync)
+                    {
+                        JsonNode a = Sensors("v-bin-1a")[0], b = Sensors("v-bin-1b")[0];
+                        Sensors("v-bin-1a").Add(Copy(a, "s-bin-1a-2", 2, 14, 0));
+                        Sensors("v-bin-1a").Add(Copy(a, "s-bin-1a-3", 4, 10, 0));
+                        Sensors("v-bin-1b")[0] = Copy(b, "s-bin-1b", 0, 14, 192);
+                        Sensors("v-bin-1b").Add(Copy(b, "s-bin-1b-2", 0, 14, 192));
+                    }
+                }), "tap Login", "tap chevron-right #2", "tap Consumption Chart #1", "tap Go Back", "tap Chart #2", "tap Consumption Chart #2");
+            }
+            finally
+            {
+                lock (app.Data.Sync) app.Data.Root["vessels"] = saved;
+            }
+
+            Assert.DoesNotContain("\n! ", output);
+            string card = AppSession.After(output, "tap Consumption Chart #1");   // before any group chart: no average yet
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(card, @"Bin 1A Avg: .*points\)"));
+            string level = AppSession.After(output, "tap Chart #2");
+            Assert.Matches(@"Bin 1A Avg: [^=]*=12\.27, .*=7\.3 \(14 points\)", level);    // the last point too; the third sensor left out of it
+            Assert.Contains("legend: Bin 1A Avg\n", level);                               // Bin 1B has nothing in the last 7 days
+            Assert.Contains("Bin 1A Avg Consumption: ", AppSession.After(output, "tap Consumption Chart #2"));
+        }
+
+        [Fact]
         public void CardPushReadingAsksThenSendsOneRequestPerSensorGateway()
         {
             int before;

@@ -19,7 +19,20 @@ namespace SymeVex.Tests
                 foreach (string id in app.Data.Installations.Where(i => i.Value["tags"].ToJsonString().Contains("userId:user-admin")).Select(i => i.Key).ToList())
                     app.Data.Installations.Remove(id);
 
-            string screen = AppSession.After(app.Run("admin", "admin123", "tap Login"), "tap Login");
+            JsonObject account;
+            lock (app.Data.Sync) account = app.Data.Account("acct-heartland");
+            string screen;
+            try
+            {
+                screen = AppSession.After(app.Run("admin", "admin123", (Action)(() =>
+                {
+                    lock (app.Data.Sync) account["vendors"] = JsonNode.Parse("[{\"vendorName\":\"Prairie Feed Mill\",\"vendorPhone\":\"515-555-0142\"}]");
+                }), "tap Login"), "tap Login");
+            }
+            finally
+            {
+                lock (app.Data.Sync) account.Remove("vendors");
+            }
 
             Assert.Contains("=== Quick View ===", screen);
             Assert.Contains("tabs: [QuickView] Profile Accounts", screen);

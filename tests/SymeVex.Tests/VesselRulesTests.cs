@@ -174,7 +174,17 @@ namespace SymeVex.Tests
 
             Assert.Equal(new[] { (At(2, 0), 0d), (At(1, 0), 1.5) }, daily.Select(r => (r.SentDttm, r.ConsumedMass)));
             Assert.Equal(new[] { (At(2, 0), 0.75), (At(1, 0), 1.75) }, all.Select(r => (r.SentDttm, r.ConsumedMass)));
-            Assert.Equal(1, vessel.MaxConsumption);
+            Assert.Equal(1.75, vessel.MaxConsumption);     // the largest of the last call's results
+        }
+
+        [Fact]
+        public void CableChartBoundsAreTheHighestAndLowestTemperatureByValue()
+        {
+            var cable = new Sensor { Readings = new[] { "9.5", "85", "10.2" }.Select(v => new Reading { Value = v }).ToList() };
+
+            cable.SetMaxMinTemperature(false);
+
+            Assert.Equal((85d, 9.5), (cable.ChartMaxValue, cable.ChartMinValue));
         }
 
         [Theory]

@@ -6,7 +6,7 @@ namespace SymeVex.Enum
     {
         public List<string> Units { get; set; } = new List<string>
         {
-            "lb/yd3", "T/ft3", "lb/ft3", "oz/ft3", "lb/gal", "lb/bu", "lb/bu"
+            "lb/yd3", "T/ft3", "lb/ft3", "oz/ft3", "lb/gal", "lb/bu"
         };
     }
 }

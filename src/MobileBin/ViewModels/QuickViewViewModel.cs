@@ -91,13 +91,14 @@ namespace SymeVex.ViewModels
             if (IsLoading || IsGettingTempCableReadings || _authService.HasNoConnection()) { return; }
 
             IsLoading = true;
-            if (App.CurrentUser.Account.Children?.Count != 0)
+            if (App.CurrentUser.Account.Children?.Count > 0)
             {
                 if (App.IsAdmin || App.HasViewChildrenAccountsPermission)
                 {
                     while (App.Accounts == null)
                     {
                         IsLoading = true;
+                        await Task.Delay(100);
                     }
                 }
             }
@@ -174,16 +175,16 @@ namespace SymeVex.ViewModels
                     if (vessel.DistanceSensors.Count > 1)
                     {
                         var serializeAverageDistanceSensor = JsonConvert.SerializeObject(vessel.DistanceSensors.Find(s => s.Readings != null && s.Readings.Count != 0));
-                        vessel.AverageDistanceSensor = Newtonsoft.Json.JsonConvert.DeserializeObject<Sensor>(serializeAverageDistanceSensor);
+                        vessel.AverageDistanceSensor = Newtonsoft.Json.JsonConvert.DeserializeObject<Sensor>(serializeAverageDistanceSensor) ?? new Sensor { Readings = new List<Reading>() };
 
-                        for (var c = 0; c < (vessel.AverageDistanceSensor?.Readings?.Count - 1 ?? null); c++)
+                        for (var c = 0; c < (vessel.AverageDistanceSensor?.Readings?.Count ?? 0); c++)
                         {
                             double mass = 0, volume = 0, distance = 0;
 
                             int j = vessel.DistanceSensors.Count;
                             foreach (var vesselDistanceSensor in vessel.DistanceSensors)
                             {
-                                if (vesselDistanceSensor?.Readings == null || vesselDistanceSensor.Readings.Count == 0) { j--; continue; }
+                                if (vesselDistanceSensor?.Readings == null || vesselDistanceSensor.Readings.Count <= c) { j--; continue; }
                                 mass += vesselDistanceSensor.Readings[c].Mass;
                                 volume += vesselDistanceSensor.Readings[c].Volume;
                                 distance += vesselDistanceSensor.Readings[c].Distance;
@@ -207,7 +208,7 @@ namespace SymeVex.ViewModels
                     }
                     else
                     {
-                        foreach (var vesselDistanceSensor in vessel.DistanceSensors.Where(vesselDistanceSensor => vesselDistanceSensor.Readings.Count != 0))
+                        foreach (var vesselDistanceSensor in vessel.DistanceSensors.Where(vesselDistanceSensor => vesselDistanceSensor.Readings?.Count > 0))
                         {
                             vesselGroupChartData.AddRange(vesselDistanceSensor.Readings.Select(reading => new ChartData
                             {
@@ -223,7 +224,7 @@ namespace SymeVex.ViewModels
                 }
                 else
                 {
-                    foreach (var reading in vessel.DistanceSensors.Where(vesselDistanceSensor => vesselDistanceSensor.Readings.Count != 0).SelectMany(vesselDistanceSensor => vesselDistanceSensor.Readings))
+                    foreach (var reading in vessel.DistanceSensors.Where(vesselDistanceSensor => vesselDistanceSensor.Readings?.Count > 0).SelectMany(vesselDistanceSensor => vesselDistanceSensor.Readings))
                     {
                         if (double.TryParse(reading.Value, out double readingValue))
                         {
@@ -252,7 +253,7 @@ namespace SymeVex.ViewModels
                 }
                 else if (quickViewVesselGroup?.Vessels[0]?.DistanceSensors?[0] != null)
                 {
-                    vesselReadings = quickViewVesselGroup?.Vessels[0]?.DistanceSensors[0]?.Readings;
+                    vesselReadings = quickViewVesselGroup?.Vessels[0]?.DistanceSensors[0]?.Readings ?? vesselReadings;
                 }
 
                 var vesselGroupDailyConsumptionChartData = Vessel.CalculateDailyConsumptions(quickViewVesselGroup.Vessels[0], vesselReadings, "Daily");
@@ -374,7 +375,7 @@ namespace SymeVex.ViewModels
                 vg.CardSettings.MetricUnit = false;
                 vg.SelectedChartItem = vg.ChartTypePickList[0];
                 vg.SelectedConsumptionChartItem = (vg.ConsumptionChartTypePickList
-                    .FirstOrDefault(a => a.Name == (App.CurrentAccount.ConsumptionCalculationType)));
+                    .FirstOrDefault(a => a.Name == (string.IsNullOrEmpty(App.CurrentAccount.ConsumptionCalculationType) ? "Daily" : App.CurrentAccount.ConsumptionCalculationType)));
 
                 if (QuickViewCardSettings != null && QuickViewCardSettings.Count != 0)
                 {

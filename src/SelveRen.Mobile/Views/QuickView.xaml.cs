@@ -265,7 +265,7 @@ namespace SymeVex.Views
             {
                 LabelFormatter = new ChartDateLabelFormatter(),
                 LabelFitMode = Telerik.XamarinForms.Chart.AxisLabelFitMode.Rotate,
-                MajorStepUnit = TimeInterval.Second,
+                MajorStepUnit = TimeInterval.Minute,
                 PlotMode = Telerik.XamarinForms.Chart.AxisPlotMode.BetweenTicks,
                 MajorStep = 1 * 1440
             };

@@ -45,8 +45,9 @@ namespace SymeVex.Views
 
         private async void CheckCurrentUser(object sender, ElapsedEventArgs elapsedEventArgs)
         {
-            if (App.CurrentUser == null)
+            if (App.CurrentUser == null || Application.Current.MainPage != this)
             {
+                _myTimer.Dispose(); // signed out, or this page was replaced: nothing left to check
                 return;
             }
 
@@ -88,6 +89,10 @@ namespace SymeVex.Views
 
                 DisplayAlert("Notification", message, "OK").ContinueWith(async (task) =>
                 {
+                    if (!_autoLogoutTimer.Enabled)
+                    {
+                        return; // the auto logout has run already
+                    }
                     _autoLogoutTimer.Stop();
                     await _authService.LogoutAsync();
                 });

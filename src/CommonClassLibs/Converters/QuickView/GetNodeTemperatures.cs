@@ -20,7 +20,7 @@ namespace SymeVex.Converters.QuickView
 
             var ambientNode = input.Nodes.Find(n => n.ShortNodeName == "Ambient");
 
-            double returnValue = (valueType == "Amb") ? ((ambientNode != null && ambientNode?.LastReading != null) ? double.Parse(ambientNode?.LastReading?.Value) : 0) :
+            double returnValue = (valueType == "Amb") ? ((ambientNode != null && ambientNode?.LastReading != null && double.TryParse(ambientNode.LastReading.Value, out var ambient)) ? ambient : 0) :
                                  (valueType == "Avg") ? input.AverageTemperature :
                                  (valueType == "Min") ? input.MinTemperature :
                                  (valueType == "Max") ? input.MaxTemperature : 0;

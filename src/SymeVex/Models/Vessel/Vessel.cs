@@ -38,7 +38,7 @@ namespace SymeVex.Models.Vessel
         {
             get
             {
-                return Sensors.Find(s => s.SensorType.Type == "Temperature Probe");
+                return Sensors?.Find(s => s.SensorType.Type == "Temperature Probe");
             }
 
             set
@@ -244,7 +244,7 @@ namespace SymeVex.Models.Vessel
                     if (type == "Chart")
                     {
                         List<ChartData> chartData = new List<ChartData>();
-                        if (vesselDistanceSensor.Readings.Count != 0)
+                        if (vesselDistanceSensor.Readings?.Count > 0)
                         {
                             chartData.AddRange(vesselDistanceSensor.Readings
                             .Select(reading =>
@@ -278,7 +278,7 @@ namespace SymeVex.Models.Vessel
                     } else
                     {
                         List<ChartData> chartData = new List<ChartData>();
-                        List<Reading> dailyConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings, "Daily");
+                        List<Reading> dailyConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings ?? new List<Reading>(), "Daily");
                         chartData.AddRange(dailyConsumptionData
                             .Select(reading =>
                             {
@@ -291,7 +291,7 @@ namespace SymeVex.Models.Vessel
                                 };
                             }));
 
-                        List<Reading> allReadConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings, "All Readings");
+                        List<Reading> allReadConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings ?? new List<Reading>(), "All Readings");
                         chartData.AddRange(allReadConsumptionData
                             .Select(reading =>
                             {
@@ -306,6 +306,7 @@ namespace SymeVex.Models.Vessel
 
                         vessel.SelectedConsumptionChartItem = vessel.ConsumptionChartTypePickList.FirstOrDefault(a => a.Name == (string.IsNullOrEmpty(App.CurrentAccount.ConsumptionCalculationType) ? "Daily" : App.CurrentAccount.ConsumptionCalculationType));
                         SetSeriesChartData(chartData, vessel.DistanceSensors?.Count >= 2 ? vessel.VesselName + " Avg" : vessel.VesselName);
+                        break; // one consumption series for the vessel, not one per sensor
 
 
                     }
@@ -317,7 +318,7 @@ namespace SymeVex.Models.Vessel
                 foreach (var distanceSensor in DistanceSensors)
                 {
                     List<ChartData> chartData = new List<ChartData>();
-                    if (distanceSensor.Readings.Count != 0)
+                    if (distanceSensor.Readings?.Count > 0)
                     {
                         foreach (Reading reading in distanceSensor.Readings)
                         {
@@ -475,7 +476,7 @@ namespace SymeVex.Models.Vessel
                 "yd" => "Distance - Yards",
                 "m" => "Distance - Meters",
                 "cm" => "Distance - Centimeters",
-                _ => ChartUnit
+                _ => null
             };
             
             if(string.IsNullOrEmpty(ChartUnit))
@@ -498,7 +499,7 @@ namespace SymeVex.Models.Vessel
                 "L" => "Volume - Liters",
                 "mL" => "Volume - Milliliter",
                 "yd3" => "Volume - Cubic Yard",
-                _ => ChartUnit
+                _ => null
             };
 
             if (string.IsNullOrEmpty(ChartUnit))
@@ -613,7 +614,7 @@ namespace SymeVex.Models.Vessel
                     consumptionReadings.Add(SumConsumptionAndSetVesselMax(group.ToList(), vessel));
                 });
             }
-            vessel.MaxConsumption = readings.Max(r => r.ConsumedMass);
+            vessel.MaxConsumption = consumptionReadings.Max(r => r.ConsumedMass);
             return consumptionReadings;
         }
         private static IEnumerable<IGrouping<DateTime, Reading>> GroupByDay(List<Reading> readings)

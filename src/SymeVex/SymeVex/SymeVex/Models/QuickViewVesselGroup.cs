@@ -135,7 +135,7 @@ namespace SymeVex.Models
                     "kg" => "Mass - Kilograms",
                     "MT" => "Mass - Metric Tons",
                     "g" => "Mass - Grams",
-                    _ => ChartCategoryUnit
+                    _ => null
 
                 };
 
@@ -162,7 +162,7 @@ namespace SymeVex.Models
                     "yd" => "Distance - Yards",
                     "m" => "Distance - Meters",
                     "cm" => "Distance - Centimeters",
-                    _ => ChartCategoryUnit
+                    _ => null
 
                 };
                 
@@ -232,7 +232,7 @@ namespace SymeVex.Models
                     "L" => "Volume - Liters",
                     "mL" => "Volume - Milliliter",
                     "yd3" => "Volume - Cubic Yard",
-                    _ => ChartCategoryUnit
+                    _ => null
 
                 };
 

@@ -94,7 +94,7 @@ namespace SymeVex.Models
                 {
                     n.Readings = new List<Reading>(res);
                     n.Readings.Sort((a, b) => a.SentDttm.CompareTo(b.SentDttm));
-                    n.LastReading = n.Readings.FirstOrDefault();
+                    n.LastReading = n.Readings.LastOrDefault();
                     var fahrenheitData = new List<ChartData>();
                     var celsiusData = new List<ChartData>();
                     foreach (var reading in n.Readings)
@@ -140,10 +140,9 @@ namespace SymeVex.Models
         
         public void SetMaxMinTemperature(bool celsius)
         {
-            var maxValue = Readings.Max(r => r.Value);
-            var minValue = Readings.Min(r => r.Value);
-            double.TryParse(maxValue, out var maxFahrenheit);
-            double.TryParse(minValue, out var minFahrenheit);
+            var temperatures = Readings.Select(r => double.TryParse(r.Value, out var t) ? t : (double?)null).ToList();
+            var maxFahrenheit = temperatures.Max() ?? 0;
+            var minFahrenheit = temperatures.Min() ?? 0;
             
             ChartMaxValue = celsius ? ((maxFahrenheit - 32) * 5 / 9) : maxFahrenheit;
             ChartMinValue = celsius ? ((minFahrenheit - 32) * 5 / 9) : minFahrenheit;

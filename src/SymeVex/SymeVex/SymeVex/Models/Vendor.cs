@@ -12,7 +12,7 @@ namespace SymeVex.Models
         public string NormalizedVendorName { get; set; }
         public string VendorEmail { get; set; }
 
-        public int VendorPhone { get; set; }
+        public string VendorPhone { get; set; }
 
         public Account Account { get; set; }
         public Address Address { get; set; }

@@ -44,7 +44,7 @@ namespace SymeVex.ViewModels
 
             if (App.CurrentUser != null && App.IsSuperViewer)
             {
-                Accounts.Add(App.CurrentUser.Account);
+                Accounts = new List<Account>(Accounts) { App.CurrentUser.Account };
             }
 
             OnPropertyChanged();

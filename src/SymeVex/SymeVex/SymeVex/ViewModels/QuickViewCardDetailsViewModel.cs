@@ -34,7 +34,7 @@ namespace SymeVex.ViewModels
 
         public string SiteName
         {
-            get => QuickViewVesselGroup.Vessels[0].Site.SiteName;
+            get => QuickViewVesselGroup.Vessels?.Count > 0 ? QuickViewVesselGroup.Vessels[0].Site?.SiteName : null;
             set
             {
                 QuickViewVesselGroup.Vessels[0].Site.SiteName = value;

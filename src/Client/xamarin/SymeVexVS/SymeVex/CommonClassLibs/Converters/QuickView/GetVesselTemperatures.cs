@@ -24,6 +24,7 @@ namespace SymeVex.Converters.QuickView
             double sumAmb = 0;
             double min = 9999;
             double max = -9999;
+            int count = 0;
 
             sensors.ForEach(sensor =>
             {
@@ -42,6 +43,7 @@ namespace SymeVex.Converters.QuickView
                         if (double.TryParse(ambientNode.LastReading?.Value, out d))
                         {
                             sumAmb += double.Parse(ambientNode.LastReading.Value);
+                            count++;
                         }
                     }
                 }
@@ -49,6 +51,7 @@ namespace SymeVex.Converters.QuickView
                 if (param == "Avg")
                 {
                     sumAvg += sensor.AverageTemperature;
+                    count++;
                 }
 
                 if (param == "Min")
@@ -64,8 +67,8 @@ namespace SymeVex.Converters.QuickView
 
 
 
-            double returnValue = (param == "Amb") ? (Math.Round(sumAmb / sensors.Count)) :
-                                 (param == "Avg") ? Math.Round(sumAvg / sensors.Count) :
+            double returnValue = (param == "Amb") ? (Math.Round(sumAmb / Math.Max(count, 1))) :
+                                 (param == "Avg") ? Math.Round(sumAvg / Math.Max(count, 1)) :
                                  (param == "Min") ? ((min == 9999) ? 0 : min) :
                                  (param == "Max") ? ((max == -9999) ? 0 : max) : 0;
 
