@@ -230,7 +230,7 @@ public static class Api
         }
     }
 
-    /// <summary>The date in a readings route: ISO-8601 ('o', with offset) or the app's "yyy-MM-ddTHH:mm:ss.sss" (UTC); null (all) if neither.</summary>
+    /// <summary>The date in a readings route: ISO-8601 ('o', with offset) or the app's "yyy-MM-ddTHH:mm:ss.fff" (UTC); null (all) if neither.</summary>
     public static DateTime? ParseFrom(string from)
     {
         if (string.IsNullOrWhiteSpace(from)) return null;

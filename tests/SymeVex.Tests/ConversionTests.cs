@@ -32,6 +32,7 @@ namespace SymeVex.Tests
         [InlineData("distance", "ft", "in", 2, 24)]
         [InlineData("distance", "m", "in", 1, 39.3701)]
         [InlineData("distance", "inch", "cm", 1, 2.54)]
+        [InlineData("distance", "ft", "inch", 1, 12)]
         public void VolumeAndDistanceGoThroughCubicFeetAndFeet(string kind, string from, string to, double value, double expected)
         {
             double result = kind == "volume" ? convert.ConvertVolume(from, to, value) : convert.ConvertDistance(from, to, value);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Newtonsoft.Json;
 using SymeVex.Interfaces;
 using SymeVex.Models;
@@ -51,6 +52,39 @@ namespace SymeVex.Tests
 
             Assert.Contains("Tank 1", screen);
             Assert.Equal(seesOldBin, screen.Contains("Old Bin"));
+        }
+
+        [Fact]
+        public void VesselsLoadWithASensorWithoutNumbersNoPrimaryTruckAVolumeTruckOnACableAndANodeWithoutReadings()
+        {
+            JsonNode saved;
+            lock (app.Data.Sync) saved = app.Data.Root["vessels"].DeepClone();
+            JsonObject Vessel(string id) => app.Data.Find("vessels", "vesselId", id);
+            string screen;
+            try
+            {
+                screen = AppSession.After(app.Run("admin", "admin123", (Action)(() =>
+                {
+                    lock (app.Data.Sync)
+                    {
+                        Vessel("v-bin-1a")["vesselTrucks"][0]["isPrimary"] = false;
+                        Vessel("v-bin-2")["sensors"].AsArray().Add(JsonNode.Parse("{\"sensorId\":\"s-bin-2-b\",\"sensorName\":\"SR-2002\",\"status\":\"Active\","
+                            + "\"cutOffDttm\":\"2099-12-31T00:00:00Z\",\"sensorType\":{\"type\":\"Radar\"},\"readings\":[{\"ageHours\":1,\"value\":\"n/a\"}]}"));
+                        Vessel("v-grain-1")["vesselTrucks"] = JsonNode.Parse("[{\"isPrimary\":true,\"truck\":{\"truckName\":\"Truck 7\",\"usingMass\":false,"
+                            + "\"capacityPerCompartment\":100,\"compartments\":4,\"capacityUnit\":\"bu\"}}]");
+                        Vessel("v-grain-1")["sensors"][0]["nodes"].AsArray().Add(JsonNode.Parse("{\"nodeId\":\"gb1-n4\",\"nodeName\":\"Node 4\",\"shortNodeName\":\"N4\"}"));
+                    }
+                }), "tap Login"), "tap Login");
+            }
+            finally
+            {
+                lock (app.Data.Sync) app.Data.Root["vessels"] = saved;
+            }
+
+            Assert.DoesNotContain("\n! ", screen);
+            Assert.Contains("Bin 1A", screen);
+            Assert.Contains("Starter R...\n    47.6%", screen);          // Bin 2 from its one sensor with a number
+            Assert.Contains("Avg\n  60 °F", screen);                     // the nodes that reported
         }
 
         [Fact]
@@ -119,11 +153,12 @@ namespace SymeVex.Tests
         [Theory]
         [InlineData("Truck A", "3.5 Truck A")]
         [InlineData("Truck B", "Mixed Value")]
+        [InlineData(null, "Mixed Value")]                 // a vessel without trucks
         public void TruckAreasAddUpOnlyWhenTheGroupSharesItsPrimaryTruck(string secondTruck, string expected)
         {
             VesselTruck Primary(string name) => new VesselTruck { IsPrimary = true, Truck = new Truck { TruckName = name } };
             var a = new Vessel { VesselName = "A", TruckHeadspace = 1.25, VesselTrucks = new List<VesselTruck> { Primary("Truck A") } };
-            var b = new Vessel { VesselName = "B", TruckHeadspace = 2.25, VesselTrucks = new List<VesselTruck> { Primary(secondTruck) } };
+            var b = new Vessel { VesselName = "B", TruckHeadspace = 2.25, VesselTrucks = secondTruck == null ? null : new List<VesselTruck> { Primary(secondTruck) } };
             var truckspace = new Area { Title = "Truckspace", Field = "truckSpace" };
 
             Service().GetDisplayValueForAreas(Group(new[] { truckspace }, a, b));
@@ -135,6 +170,7 @@ namespace SymeVex.Tests
         [InlineData(true, true, "F", 212, 1, "100°C")]   // probe in °F, card in metric
         [InlineData(true, false, "C", 100, 1, "212°F")]  // probe in °C, card in °F
         [InlineData(false, true, "F", 68, 1, "20°C")]    // no probe: the first sensor's temperature
+        [InlineData(false, false, "C", 100, 1, "212°F")]
         [InlineData(true, true, "F", 212, 2, "100°C")]   // a group of two: "Mix Value" on the group
         public void TemperatureAreaShowsTheProbeInTheCardsUnit(bool probe, bool metric, string unit, double temp, int vessels, string expected)
         {
@@ -185,6 +221,25 @@ namespace SymeVex.Tests
             cable.SetMaxMinTemperature(false);
 
             Assert.Equal((85d, 9.5), (cable.ChartMaxValue, cable.ChartMinValue));
+        }
+
+        [Fact]
+        public void VesselShapeGivesVolumeAtADistanceAndTheDistanceOfAVolume()
+        {
+            // A feed bin: 10 ft wide, 2 ft openings, 45° cones (4 ft each), 10 ft wall: 18 ft from the sensor to the bottom.
+            var math = new MathService(null, new ConversionService());
+            var bin = new Vessel { VesselType = "Feed Bin", Diameter = 10, TopOpening = 2, BottomOpening = 2, TopConeAngle = 45, BottomConeAngle = 45, StraightWall = 10 };
+            math.GetVesselCalculation(bin);
+            double Cone(double r1, double r2, double h) => Math.PI / 3 * (r1 * r1 + r1 * r2 + r2 * r2) * h;
+            var water = new Material { Density = 1, DensityUnit = "lb/ft3" };   // a pound is a cubic foot
+
+            Assert.Equal(Cone(1, 5, 4) + Math.PI * 25 * 10 + Cone(5, 4, 1), math.CalculateVesselVolume(3, bin), 6);   // 1 ft into the top cone
+            Assert.Equal(0, math.CalculateDistance(math.MaxVolume + 1, bin, water, "lb", false, true));          // full: no distance left
+            Assert.Equal(Math.PI / 4, math.CalculateChuteWidthLengthAngle(10, 2, 4), 6);                        // chute walls at 45°
+
+            var silo = new Vessel { VesselType = "Vertical Cylinder", Diameter = 30, StraightWall = 10 };      // 7 ft³ per 0.01 ft
+            math.GetVesselCalculation(silo);
+            Assert.Equal(3.5, math.CalculateDistance(math.CalculateVesselVolume(3.496, silo), silo, water, "lb", false, true), 6);
         }
 
         [Theory]

@@ -31,11 +31,11 @@ namespace SymeVex.Services.Components
         {
             List<Account> accounts = new List<Account>();
 
-            if(App.CurrentUser.Account.Children?.Count != 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
+            if(App.CurrentUser.Account.Children?.Count > 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
             {
                 accounts = await _httpService.GetAsync<List<Account>>($"api/account/GetAllChildrenAccounts/{App.CurrentUser.Account.AccountId}");
 
-                accounts.Add(new Account
+                accounts?.Add(new Account
                 {
                     AccountId = "All Accounts",
                     AccountName = "All Accounts"

@@ -23,7 +23,7 @@ namespace SymeVex.Services.Components
         public async Task<List<Material>> GetMaterials()
         {
             List<Material> materials = new List<Material>();
-            if (App.CurrentUser.Account.Children?.Count != 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
+            if (App.CurrentUser.Account.Children?.Count > 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
             {
                 if (App.CurrentAccount.AccountId == "All Accounts")
                 {

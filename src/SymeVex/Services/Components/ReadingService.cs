@@ -21,12 +21,12 @@ namespace SymeVex.Services.Components
 
         public async Task<List<Reading>> GetVesselReadings(string sensorId, DateTime dateTime)
         {
-            return await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselReadings/{sensorId}/{dateTime:yyy-MM-ddTHH:mm:ss.sss}");
+            return await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselReadings/{sensorId}/{dateTime:yyy-MM-ddTHH:mm:ss.fff}");
         }
 
         public async Task<List<Reading>> GetVesselTempCableReadings(string sensorId, DateTime dateTime)
         {
-            return await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselTempCableReadings/{sensorId}/{dateTime:yyy-MM-ddTHH:mm:ss.sss}");
+            return await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselTempCableReadings/{sensorId}/{dateTime:yyy-MM-ddTHH:mm:ss.fff}");
         }
 
         public async Task<List<Reading>> GetSensorLatestReading(string sensorId)

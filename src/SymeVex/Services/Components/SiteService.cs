@@ -24,7 +24,7 @@ namespace SymeVex.Services.Components
         {
             var sites = new List<Site>();
 
-            if (App.CurrentUser.Account.Children?.Count != 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission) && App.CurrentAccount.AccountId == "All Accounts")
+            if (App.CurrentUser.Account.Children?.Count > 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission) && App.CurrentAccount.AccountId == "All Accounts")
             {
                 StringContent content = new StringContent(JsonConvert.SerializeObject(App.AccountIds), Encoding.UTF8, "application/json");
 

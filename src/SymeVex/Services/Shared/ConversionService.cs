@@ -41,6 +41,7 @@ namespace SymeVex.Services.Shared
                 switch (to)
                 {
                     case "in":
+                    case "inch":
                         toFactor = 12; //Feet to Inches
                         break;
                     case "cm":

@@ -101,7 +101,7 @@ namespace SymeVex.Services.Shared
 
         public double CalculateChuteWidthLengthAngle(double widthLength, double outletWidthLength, double chuteHeight)
         {
-            return (Math.Tan((widthLength / 2 - outletWidthLength / 2) / chuteHeight));
+            return (Math.Atan((widthLength / 2 - outletWidthLength / 2) / chuteHeight));
         }
 
         public double MaterialHeightChuteWidthLength (double widthLength, double outletWidthLength, double materialHeight, double chuteHeight)
@@ -151,7 +151,7 @@ namespace SymeVex.Services.Shared
 
         public double CalculateTopHeightRadius(double materialHeight)
         {
-            return TopOpeningRadius + Math.Tan(ConvertToRadians(90) - ConvertToRadians(TopConeAngle)) * materialHeight;
+            return CylinderRadius - Math.Tan(ConvertToRadians(90) - ConvertToRadians(TopConeAngle)) * materialHeight;
         }
 
         public double CalculateCylinderFillingHeight(double distance)
@@ -411,7 +411,7 @@ namespace SymeVex.Services.Shared
 
                 if (targetMass >= MaxVolume)
                 {
-                    return MaxMeasurement;
+                    return 0;
                 }
 
                 double calculatedVolume;
@@ -434,11 +434,11 @@ namespace SymeVex.Services.Shared
 
                             if (innerVolume > targetMass && targetMass > lowerOuterCalculatedVolume)
                             {
-                                for (int k = 0; k < 10; k++)
+                                for (int k = 0; k <= 10; k++)
                                 {
                                     calculatedVolume = (i + j / 10.0) + (k / 100.0);
 
-                                    if (Math.Abs(CalculateVesselVolume(calculatedVolume, vessel) - targetMass) < 0.5)
+                                    if (CalculateVesselVolume(calculatedVolume, vessel) - targetMass < 0.5)
                                     {
                                         targetMeasurement = i + j / 10.0 + k / 100.0;
                                         return targetMeasurement;

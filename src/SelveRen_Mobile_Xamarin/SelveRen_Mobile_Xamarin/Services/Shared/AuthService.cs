@@ -37,10 +37,10 @@ namespace SymeVex.Services.Shared
                 {
                     App.IsAdmin = App.CurrentUser.Roles?.Find(role => role.Name.ToLower() == "admin") != null;
                     App.HasViewChildrenAccountsPermission =
-                        App.CurrentUser.Roles?.FindIndex(role => role.Claims.Contains("VIEW CHILD ACCOUNTS")) != -1;
+                        App.CurrentUser.Roles?.Exists(role => role.Claims.Contains("VIEW CHILD ACCOUNTS")) == true;
 
                     if ((App.IsAdmin || App.HasViewChildrenAccountsPermission) &&
-                        App.CurrentUser.Account.Children?.Count != 0)
+                        App.CurrentUser.Account.Children?.Count > 0)
                     {
                         App.CurrentAccount = new Account { AccountId = "All Accounts", AccountName = "All Accounts" };
                     }

@@ -32,7 +32,7 @@ namespace SymeVex.Services.Components
         {
             var vessels = new List<Vessel>();
 
-            if (App.CurrentUser.Account.Children?.Count is not 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
+            if (App.CurrentUser.Account.Children?.Count is > 0 && (App.IsAdmin || App.HasViewChildrenAccountsPermission))
             {
                 if (App.CurrentAccount.AccountId == "All Accounts")
                 {
@@ -62,7 +62,7 @@ namespace SymeVex.Services.Components
             if (App.CurrentUser.Roles.Find(r => r.Name == "SuperAdmin") == null)
             {
                 // Display only vessels that are not archived
-                displayedVessels = vessels.FindAll(v => v.Sensors.TrueForAll(s => s.CutOffDttm >= DateTime.Now && s.Status != "Archived"));
+                displayedVessels = vessels.FindAll(v => v.Sensors?.TrueForAll(s => s.CutOffDttm >= DateTime.Now && s.Status != "Archived") ?? true);
             }
             else
             {
@@ -173,14 +173,13 @@ namespace SymeVex.Services.Components
 
                         vessel.DistanceSensors.ForEach(sensor =>
                             {
-                                //Account for skipping sensor if they do not have readings
-                                if (sensor.Readings?.Count == 0)
+                                //Account for skipping sensor if they do not have (numeric) readings
+                                var reading = sensor.Readings is null ? null : GetLatestReading(sensor.Readings, false);
+                                if (reading is null)
                                 {
                                     sensorCount--;
                                     return;
                                 }
-
-                                var reading = GetLatestReading(sensor.Readings, false);
 
                                 lastReadingMass += reading.Mass;
                                 lastReadingVolume += reading.Volume;
@@ -230,7 +229,7 @@ namespace SymeVex.Services.Components
 
             if (vessel.VesselType.Contains("Tank"))
             {
-                if (vessel.Sensors.Count == 0)
+                if (vessel.Sensors is null or { Count: 0 })
                     return;
 
                 //Tank Reading "Value" is what is shown on reports/charts so we use this instead of other distance calculations like normal vessels
@@ -243,7 +242,7 @@ namespace SymeVex.Services.Components
                 latestReading.VolumeUnit = latestReading.Units;
                 vessel.LastReading = vessel.Sensors[0].LatestReading = latestReading;
 
-                vessel.PercentFull = latestReading.Volume / vessel.Capacity <= 100 ? latestReading.Volume / vessel.Capacity * 100 : 0;
+                vessel.PercentFull = latestReading.Volume / vessel.Capacity <= 1 ? latestReading.Volume / vessel.Capacity * 100 : 0;
                 vessel.HeadspaceVolume = vessel.Capacity <= latestReading.Volume ? 0 : vessel.Capacity - latestReading.Volume;
                 vessel.MaxDistance = vessel.Capacity;
             }
@@ -272,14 +271,13 @@ namespace SymeVex.Services.Components
 
                         vessel.DistanceSensors.ForEach(sensor =>
                         {
-                            //Account for skipping sensor if they do not have readings
-                            if (sensor.Readings?.Count == 0)
+                            //Account for skipping sensor if they do not have (numeric) readings
+                            var reading = sensor.Readings is null ? null : GetLatestReading(sensor.Readings, false);
+                            if (reading is null)
                             {
                                 sensorCount--;
                                 return;
                             }
-
-                            var reading = GetLatestReading(sensor.Readings, false);
 
                             lastReadingMass += reading.Mass;
                             lastReadingVolume += reading.Volume;
@@ -354,6 +352,7 @@ namespace SymeVex.Services.Components
                 var nodeTempSum = 0.0;
                 var nodeMin = 9999.0;
                 var nodeMax = -9999.0;
+                var nodeCount = 0;
 
                 sensor.Nodes.ForEach(n =>
                 {
@@ -395,13 +394,14 @@ namespace SymeVex.Services.Components
                         if (double.TryParse(n.LastReading.Value, out _))
                         {
                             nodeTempSum += double.Parse(n.LastReading.Value);
+                            nodeCount++;
                             nodeMin = double.Parse(n.LastReading.Value) < nodeMin ? double.Parse(n.LastReading.Value) : nodeMin;
                             nodeMax = double.Parse(n.LastReading.Value) > nodeMax ? double.Parse(n.LastReading.Value) : nodeMax;
                         }
                     }
                 });
 
-                sensor.AverageTemperature = Math.Round(nodeTempSum / sensor.Nodes?.Count ?? 0, 1);
+                sensor.AverageTemperature = Math.Round(nodeTempSum / Math.Max(nodeCount, 1), 1);
 
                 //Catch sensors with no readings. nodeMax and nodeMin are not updated and still have the hard value we set earlier.
                 //Need to set them back to 0 if this is still true.
@@ -619,7 +619,7 @@ namespace SymeVex.Services.Components
                 {
                     area.DisplayValue = "N/A";
 
-                    if (vesselGroup.Vessels[0]?.Feedgroups.Count > 0)
+                    if (vesselGroup.Vessels[0]?.Feedgroups?.Count > 0)
                     {
                         area.DisplayValue = vesselGroup.Vessels[0].Feedgroups[0].CurrentCount.ToString();
                     }
@@ -646,9 +646,13 @@ namespace SymeVex.Services.Components
                                     {
                                         temp = Math.Round((v.Sensors[0].Readings[0].Temp - 32) * (0.5555555555555556), 0) + "°C";
                                     }
+                                    else if (!vesselGroup.Vessels[0].CardSetting.MetricUnit && v.Sensors[0].Readings[0].TempUnit == "C")
+                                    {
+                                        temp = Math.Round(v.Sensors[0].Readings[0].Temp * (9 / 5d) + 32, 0) + "°F";
+                                    }
                                     else
                                     {
-                                        temp = Math.Round(v.Sensors[0].Readings[0].Temp, 0) + "°F";
+                                        temp = Math.Round(v.Sensors[0].Readings[0].Temp, 0) + (v.Sensors[0].Readings[0].TempUnit == "C" ? "°C" : "°F");
                                     }
 
                                     TempProbeTempArea.DisplayValue = vesselTempArea.DisplayValue = temp;
@@ -861,7 +865,7 @@ namespace SymeVex.Services.Components
 
         private double CalculateTruckHeadspace(Vessel vessel)
         {
-            if (vessel?.VesselTrucks is null or { Count: 0 })
+            if (vessel?.VesselTrucks is null or { Count: 0 } || !vessel.VesselTrucks.Exists(vt => vt.IsPrimary))
             {
                 return 0;
             }
@@ -888,14 +892,14 @@ namespace SymeVex.Services.Components
 
         private double CalculateTrucksUntilEmpty(Vessel vessel)
         {
-            if (vessel?.VesselTrucks is null or { Count: 0 })
+            if (vessel?.VesselTrucks is null or { Count: 0 } || !vessel.VesselTrucks.Exists(vt => vt.IsPrimary))
             {
                 return 0;
             }
 
             var vesselTruck = vessel?.VesselTrucks.FindAll(vt => vt.IsPrimary)[0];
             var capacityType = vesselTruck.Truck.UsingMass ? "Mass" : "Volume";
-            var capacity = capacityType == "Mass" ? vessel.CurrentMass : vessel.DistanceSensors[0]?.LatestReading?.Volume ?? 0;
+            var capacity = capacityType == "Mass" ? vessel.CurrentMass : vessel.DistanceSensors.FirstOrDefault()?.LatestReading?.Volume ?? 0;
             var material = vessel.Material;
 
             if (!double.TryParse(capacity.ToString(CultureInfo.InvariantCulture), out _))
@@ -957,7 +961,7 @@ namespace SymeVex.Services.Components
         private bool SameTruckCheck(List<Vessel> vessels)
         {
             var foundPrimaryTrucks = new List<VesselTruck>();
-            foreach (var primaryTruckGroup in vessels.Select(vessel => vessel.VesselTrucks.FindAll(vt => vt.IsPrimary)))
+            foreach (var primaryTruckGroup in vessels.Select(vessel => vessel.VesselTrucks?.FindAll(vt => vt.IsPrimary) ?? new List<VesselTruck>()))
             {
                 if (primaryTruckGroup.Count != 0)
                 {
