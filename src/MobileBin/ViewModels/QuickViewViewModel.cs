@@ -253,7 +253,7 @@ namespace SymeVex.ViewModels
                 }
                 else if (quickViewVesselGroup?.Vessels[0]?.DistanceSensors?[0] != null)
                 {
-                    vesselReadings = quickViewVesselGroup?.Vessels[0]?.DistanceSensors[0]?.Readings ?? vesselReadings;
+                    vesselReadings = quickViewVesselGroup?.Vessels[0]?.DistanceSensors[0]?.Readings;
                 }
 
                 var vesselGroupDailyConsumptionChartData = Vessel.CalculateDailyConsumptions(quickViewVesselGroup.Vessels[0], vesselReadings, "Daily");

@@ -278,7 +278,7 @@ namespace SymeVex.Models.Vessel
                     } else
                     {
                         List<ChartData> chartData = new List<ChartData>();
-                        List<Reading> dailyConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings ?? new List<Reading>(), "Daily");
+                        List<Reading> dailyConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings, "Daily");
                         chartData.AddRange(dailyConsumptionData
                             .Select(reading =>
                             {
@@ -291,7 +291,7 @@ namespace SymeVex.Models.Vessel
                                 };
                             }));
 
-                        List<Reading> allReadConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings ?? new List<Reading>(), "All Readings");
+                        List<Reading> allReadConsumptionData = CalculateDailyConsumptions(vessel, vessel.DistanceSensors.Count > 1 && vessel.AverageDistanceSensor != null ? vessel.AverageDistanceSensor.Readings : vessel.DistanceSensors[0].Readings, "All Readings");
                         chartData.AddRange(allReadConsumptionData
                             .Select(reading =>
                             {
@@ -511,6 +511,7 @@ namespace SymeVex.Models.Vessel
         public static List<Reading> CalculateDailyConsumptions(Vessel vessel, List<Reading> readings, string type)
         {
             List<Reading> consumptionReadings = new List<Reading>();
+            readings ??= new List<Reading>(); // a sensor whose readings request failed
             var readingsGroupedByDays = GroupByDay(readings);
 
             if (readings.Count < 1) return consumptionReadings;
