@@ -18,6 +18,7 @@ using Xamarin.Forms.Xaml;
 
 namespace SymeVex.Views
 {
+    [DesignTimeVisible(false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickView : ContentPage
     {
