@@ -18,10 +18,10 @@ namespace SymeVex.DataGridControl
 
             if (dataGridCellInfo != null)
             {
-                var dataController = dataGridCellInfo.Item as NotificationGridData;
-                if (dataController != null)
+                var notification = dataGridCellInfo.Item as NotificationGridData;
+                if (notification != null)
                 {
-                    if (!dataController.IsRead)
+                    if (!notification.IsRead)
                     {
                         return UnReadStyle;
                     }

@@ -34,8 +34,7 @@ namespace SymeVex.Views
         public void OnSelectAccount(object sender, EventArgs e)
         {
             if (AccountPicker.SelectedItem == null) return;
-            var account = AccountPicker.SelectedItem as Account;
-            ViewModel.SetAccount(account);
+            ViewModel.SetAccount(AccountPicker.SelectedItem as Account);
         }
 
         public void OnSetDefaultAccount (object sender, EventArgs e)

@@ -17,7 +17,7 @@ namespace SymeVex.Views
         private readonly IUserService _userService;
         private readonly IAuthService _authService;
         private readonly IAccountService _accountService;
-        private readonly Timer _myTimer = new Timer();
+        private readonly Timer _userCheckTimer = new Timer();
         private readonly Timer _autoLogoutTimer = new Timer();
 
         public MainPage()
@@ -38,16 +38,16 @@ namespace SymeVex.Views
                 Children.Remove(Children.FirstOrDefault(item => item.Title == "Accounts"));
             }
 
-            _myTimer.Elapsed += CheckCurrentUser;
-            _myTimer.Interval = 300000;
-            _myTimer.Enabled = true;
+            _userCheckTimer.Elapsed += CheckCurrentUser;
+            _userCheckTimer.Interval = 300000;
+            _userCheckTimer.Enabled = true;
         }
 
         private async void CheckCurrentUser(object sender, ElapsedEventArgs elapsedEventArgs)
         {
             if (App.CurrentUser == null || Application.Current.MainPage != this)
             {
-                _myTimer.Dispose(); // signed out, or this page was replaced: nothing left to check
+                _userCheckTimer.Dispose(); // signed out, or this page was replaced: nothing left to check
                 return;
             }
 
@@ -57,18 +57,18 @@ namespace SymeVex.Views
             {
                 if (JsonConvert.SerializeObject(user.Roles) != JsonConvert.SerializeObject(App.CurrentUser.Roles))
                 {
-                    _myTimer.Stop();
+                    _userCheckTimer.Stop();
                     ShowAlertAndLogout("Your user profile has been updated, please log back in to continue. If you have any questions please contact your account administrator or the SelveRen support team.");
                 }
                 else if (JsonConvert.SerializeObject(user.AssignedAccounts) != JsonConvert.SerializeObject(App.CurrentUser.AssignedAccounts))
                 {
-                    _myTimer.Stop();
+                    _userCheckTimer.Stop();
                     ShowAlertAndLogout("Your user profile has been updated, please log back in to continue. If you have any questions please contact your account administrator or the SelveRen support team.");
                 }
             }
             else
             {
-                _myTimer.Stop();
+                _userCheckTimer.Stop();
                 ShowAlertAndLogout("Your user profile has been updated, please log back in to continue. If you have any questions please contact your account administrator or the SelveRen support team.");
             }
         }

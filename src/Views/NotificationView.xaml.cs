@@ -40,9 +40,7 @@ namespace SymeVex.Views
             if (notification == null || notification.IsRead)
                 return;
 
-            var notificationIds = new List<string> {notification.NotificationId};
-
-            await ViewModel.MarkAsRead(notificationIds);
+            await ViewModel.MarkAsRead(new List<string> {notification.NotificationId});
         }
 
         private void ShowAlert(string message)

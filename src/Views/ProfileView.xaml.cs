@@ -11,7 +11,7 @@ namespace SymeVex.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfileView : ContentPage
     {
-        private readonly ProfileViewModel _accountViewModel;
+        private readonly ProfileViewModel _profileViewModel;
         private readonly IAuthService _authService;
 
         public ProfileView()
@@ -19,7 +19,7 @@ namespace SymeVex.Views
             InitializeComponent();
             _authService = DependencyService.Get<IAuthService>();
             
-            BindingContext = _accountViewModel = new ProfileViewModel();
+            BindingContext = _profileViewModel = new ProfileViewModel();
             Analytics.TrackEvent("Account event");
         }
 
@@ -37,7 +37,7 @@ namespace SymeVex.Views
 
         public async void OnUpdateBtn_Clicked(object sender, EventArgs e)
         {
-            if (_accountViewModel.IsLoading)
+            if (_profileViewModel.IsLoading)
             {
                 return;
             }

@@ -166,7 +166,7 @@ namespace SymeVex.Views
 
         private object LoadVesselTile()
         {
-            return new OuterItemTemplate.InnerItemTemplate.VesselCardTemplate
+            return new SiteItemTemplate.GroupItemTemplate.VesselCardTemplate
             {
                 root = this,
                 parentValues = new object[] { this }

@@ -9,9 +9,9 @@ namespace SymeVex.Views
     public partial class QuickView : ContentPage
     {
         #region UI
-        private DataTemplate LoadDataTemplate(object item, BindableObject container)
+        private DataTemplate CreateTempCableSensorTemplate(object item, BindableObject container)
         {
-            DataTemplate data = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 var shapeIndicator = new GaugeShapeIndicator()
                 {
@@ -82,7 +82,7 @@ namespace SymeVex.Views
                 };
                 nameLabel.SetBinding(Label.TextProperty, new Binding() { Path = "DisplayName", Converter = (IValueConverter)Resources["EllipsisName"] });
 
-                StackLayout stack = new StackLayout
+                return new StackLayout
                 {
                     Orientation = StackOrientation.Vertical,
                     Margin = new Thickness(2, 0, 2, 0),
@@ -97,10 +97,7 @@ namespace SymeVex.Views
                     },
                     WidthRequest = 65
                 };
-                return stack; // Our view
             });
-
-            return data;
         } 
 
         private sealed class TempCableSensorTemplate
@@ -110,7 +107,7 @@ namespace SymeVex.Views
 
             internal object LoadDataTemplate()
             {
-                return root.LoadDataTemplate(null, null).CreateContent();
+                return root.CreateTempCableSensorTemplate(null, null).CreateContent();
             }
         }
         #endregion

@@ -8,9 +8,9 @@ namespace SymeVex.Views
 {
     public partial class QuickView : ContentPage
     {
-        private sealed partial class OuterItemTemplate
+        private sealed partial class SiteItemTemplate
         {
-            internal sealed partial class InnerItemTemplate
+            internal sealed partial class GroupItemTemplate
             {
                 internal sealed partial class VesselCardTemplate
                 {

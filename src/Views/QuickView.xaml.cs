@@ -311,8 +311,8 @@ namespace SymeVex.Views
             var userNotificationCount = await DependencyService.Get<INotificationService>().GetUnreadNotificationCountByUserId(App.CurrentUser.Id, App.CurrentUser.Account.AccountId);
 
             App.UserNotificationCount = 0;
-            if (int.TryParse(userNotificationCount.ToString(), out int ujserNotificationCount))
-                App.UserNotificationCount = ujserNotificationCount;
+            if (int.TryParse(userNotificationCount.ToString(), out int notificationCount))
+                App.UserNotificationCount = notificationCount;
 
             DependencyService.Get<IToolbarItemBadgeService>().SetBadge(this, ToolbarItems[1], $"{App.UserNotificationCount}", Color.Red, Color.White);
         }
@@ -496,22 +496,22 @@ namespace SymeVex.Views
             {
                 if(vessel.DistanceSensors != null && vessel.DistanceSensors.Count > 0)
                 {
-                    foreach(var ireadingSensor in vessel.DistanceSensors)
+                    foreach(var distanceSensor in vessel.DistanceSensors)
                     {
-                        if(ireadingSensor.Gateway.DigiDeviceId != null)
+                        if(distanceSensor.Gateway.DigiDeviceId != null)
                         {
                             newReadingRequestList.Add(new NewReadingRequest
                             {
-                                DigiDeviceId = ireadingSensor.Gateway.DigiDeviceId,
-                                DigiSensorName = ireadingSensor.SensorName,
+                                DigiDeviceId = distanceSensor.Gateway.DigiDeviceId,
+                                DigiSensorName = distanceSensor.SensorName,
                             });
                         }
-                        if (ireadingSensor.Gateway.RemoteItDeviceId != null)
+                        if (distanceSensor.Gateway.RemoteItDeviceId != null)
                         {
                             newReadingRequestList.Add(new NewReadingRequest
                             {
-                                RemoteItId = ireadingSensor.Gateway.RemoteItDeviceId,
-                                SensorName = ireadingSensor.SensorName,
+                                RemoteItId = distanceSensor.Gateway.RemoteItDeviceId,
+                                SensorName = distanceSensor.SensorName,
                             });
                         }
                     }

@@ -13,7 +13,7 @@ namespace SymeVex.Views
 {
     public partial class QuickViewCardDetails : ContentPage
     {
-        private StackLayout myStackLayout;
+        private StackLayout contentLayout;
 
         private void InitializeComponent()
         {
@@ -48,12 +48,12 @@ namespace SymeVex.Views
                 Margin = new Thickness(10, 0, 10, 0)
             };
 
-            myStackLayout = new StackLayout
+            contentLayout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical
             };
-            AbsoluteLayout.SetLayoutBounds(myStackLayout, new Rectangle(0, 0, 1, 1));
-            AbsoluteLayout.SetLayoutFlags(myStackLayout, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(contentLayout, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(contentLayout, AbsoluteLayoutFlags.All);
 
             var scrollView = new ScrollView();
 
@@ -68,15 +68,15 @@ namespace SymeVex.Views
                 vesselTemplate,
                 vesselsLayout,
                 scrollView,
-                myStackLayout,
+                contentLayout,
                 rootLayout,
                 this
             };
             BindableLayout.SetItemTemplate(vesselsLayout, vesselTemplate);
 
             scrollView.Content = vesselsLayout;
-            myStackLayout.Children.Add(scrollView);
-            rootLayout.Children.Add(myStackLayout);
+            contentLayout.Children.Add(scrollView);
+            rootLayout.Children.Add(contentLayout);
             Content = rootLayout;
         }
 
@@ -136,7 +136,7 @@ namespace SymeVex.Views
                 var tempCableSensorsLayout = new StackLayout { Orientation = StackOrientation.Vertical };
                 tempCableSensorsLayout.SetBinding(VisualElement.IsVisibleProperty, "HasTempCableSensors");
                 tempCableSensorsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "TempCableSensors");
-                BindableLayout.SetItemTemplate(tempCableSensorsLayout, new DataTemplate(root.CreateCardView));
+                BindableLayout.SetItemTemplate(tempCableSensorsLayout, new DataTemplate(root.CreateTempCableSensorCard));
                 cardLayout.Children.Add(tempCableSensorsLayout);
 
                 // Level chart

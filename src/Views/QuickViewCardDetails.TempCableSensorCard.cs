@@ -9,7 +9,7 @@ namespace SymeVex.Views
 {
     public partial class QuickViewCardDetails : ContentPage
     {
-        private object CreateCardView()
+        private object CreateTempCableSensorCard()
         {
             var card = new Frame
             {

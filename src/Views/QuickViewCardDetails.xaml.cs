@@ -41,8 +41,7 @@ namespace SymeVex.Views
             else {
                 chartContainer = expander.FindByName("consumptionChartContainer") as StackLayout;
             }
-            var container = chartContainer?.BindingContext;
-            if (container is Vessel vessel)
+            if (chartContainer?.BindingContext is Vessel vessel)
             {
                 if (expander.HeaderText == "Chart" && vessel.IsTank)
                 {
@@ -57,7 +56,7 @@ namespace SymeVex.Views
             }
             else
             {
-                var sensor = (chartContainer as BindableObject).BindingContext as Sensor;
+                var sensor = chartContainer.BindingContext as Sensor;
                 await sensor.GetTemperatureReadingForChart(sensor, DateTime.Now.AddDays(-7));
                 CreateCharts(chartContainer, null, sensor, expander.HeaderText);
             }
@@ -70,7 +69,7 @@ namespace SymeVex.Views
             if (expander is null || !expander.IsExpanded)
                 return;
             var chartContainer = expander.FindByName("tempProbeChartContainer") as StackLayout;
-            if ((chartContainer as BindableObject).BindingContext is Vessel vessel)
+            if (chartContainer.BindingContext is Vessel vessel)
             {
                 await ViewModel.GetReadingForTempProbeChart(vessel, DateTime.Now.AddDays(-7));
                 CreateTempProbeCharts(chartContainer, vessel);
@@ -134,8 +133,8 @@ namespace SymeVex.Views
                 var chartContainer = expander?.FindByName("consumptionChartContainer") as StackLayout;
                 if (chartContainer is null)
                     return;
-                var vessel = (chartContainer as BindableObject).BindingContext as Vessel;
-                var sensor = (chartContainer as BindableObject).BindingContext as Sensor;
+                var vessel = chartContainer.BindingContext as Vessel;
+                var sensor = chartContainer.BindingContext as Sensor;
                 CreateCharts(chartContainer, vessel, sensor, "Consumption");
             }
             else
@@ -144,8 +143,8 @@ namespace SymeVex.Views
                 var chartContainer = expander?.FindByName("chartContainer") as StackLayout;
                 if (chartContainer is null)
                     return;
-                var vessel = (chartContainer as BindableObject).BindingContext as Vessel;
-                var sensor = (chartContainer as BindableObject).BindingContext as Sensor;
+                var vessel = chartContainer.BindingContext as Vessel;
+                var sensor = chartContainer.BindingContext as Sensor;
                 CreateCharts(chartContainer, vessel, sensor, "Chart");
             }
         }
@@ -279,7 +278,7 @@ namespace SymeVex.Views
             }
         }
 
-        void SetChartData(RadCartesianChart chart, SeriesChartData seriesDataSource, double maxValue, string vesselName, double minValue)
+        void SetChartData(RadCartesianChart chart, SeriesChartData seriesDataSource, double maxValue, string seriesName, double minValue)
         {
             chart.VerticalAxis = new NumericalAxis()
             {
@@ -309,7 +308,7 @@ namespace SymeVex.Views
                         {
                             PropertyName = "Value"
                         },
-                        DisplayName = vesselName,
+                        DisplayName = seriesName,
                         ItemsSource = seriesDataSource.Items.ToList()
                     };
                     chart.Series.Add(barSeries);
@@ -325,7 +324,7 @@ namespace SymeVex.Views
                         {
                             PropertyName = "Value"
                         },
-                        DisplayName = vesselName,
+                        DisplayName = seriesName,
                         ItemsSource = seriesDataSource.Items.ToList()
                     };
                     chart.Series.Add(lineSeries);

@@ -371,8 +371,8 @@ namespace SymeVex.Views
 
         private void UsingHighLowTemp(object sender, ToggledEventArgs toggledEventArgs)
         {
-            Switch picker = (Switch) sender;
-            ViewModel.UpdateHighLowSwitch(picker.StyleId, toggledEventArgs.Value);
+            Switch toggleSwitch = (Switch) sender;
+            ViewModel.UpdateHighLowSwitch(toggleSwitch.StyleId, toggledEventArgs.Value);
         }
     }
 }

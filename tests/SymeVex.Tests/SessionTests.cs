@@ -159,7 +159,7 @@ namespace SymeVex.Tests
         // What the 300 s timer of a MainPage does when it fires: its Elapsed handlers run on a pool thread.
         private static void RaiseUserCheckTimer(MainPage page)
         {
-            var timer = (System.Timers.Timer)typeof(MainPage).GetField("_myTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            var timer = (System.Timers.Timer)typeof(MainPage).GetField("_userCheckTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
             var elapsed = (ElapsedEventHandler)typeof(System.Timers.Timer).GetField("_onIntervalElapsed", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(timer);
             Task.Run(() => elapsed(timer, null)).Wait();
