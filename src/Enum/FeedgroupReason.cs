@@ -4,7 +4,7 @@ namespace SymeVex.Enum
 {
     public class FeedgroupReason
     {
-        public static List<string> Units { get; set; } = new List<string>
+        public static List<string> Reasons { get; set; } = new List<string>
         {
             "DeathLoss", "Market", "Correction", "None", "Other"
         };

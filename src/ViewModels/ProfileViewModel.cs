@@ -114,12 +114,12 @@ namespace SymeVex.ViewModels
             FullName = user.FirstName + " " + user.LastName;
             Roles = string.Join(", ", user.Roles.Select(x => x.Name.ToString()).ToArray());
 
-            var temp = new List<string>();
+            var claims = new List<string>();
             user.Roles.ForEach(role =>
             {
-                temp.AddRange(role.Claims);
+                claims.AddRange(role.Claims);
             });
-            Permissions = string.Join(", ", temp.Select(x => x.ToString()).ToArray());
+            Permissions = string.Join(", ", claims.Select(x => x.ToString()).ToArray());
 
             Email = user.Email;
             PhoneNumber = user.PhoneNumber;

@@ -81,11 +81,11 @@ namespace SymeVex.ViewModels
                         {
                             if ((bool)selectAllChecked)
                             {
-                                foreach (var STV in this.Vessels)
+                                foreach (var vessel in this.Vessels)
                                 {
-                                    if (!this.SelectedItems.Contains(STV))
+                                    if (!this.SelectedItems.Contains(vessel))
                                     {
-                                        this.SelectedItems.Add(STV);
+                                        this.SelectedItems.Add(vessel);
                                     }
                                 }
                             }

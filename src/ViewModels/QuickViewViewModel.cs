@@ -146,8 +146,7 @@ namespace SymeVex.ViewModels
                 {
                     foreach (var sensor in quickViewVesselGroup.Vessels.SelectMany(vessel => vessel.DistanceSensors))
                     {
-                        var sensorReadings = await _vesselService.GetVesselReadingsOnSelectedDttm(dateTime, sensor.SensorId);
-                        sensor.Readings = sensorReadings;
+                        sensor.Readings = await _vesselService.GetVesselReadingsOnSelectedDttm(dateTime, sensor.SensorId);
                         if (sensor.Readings != null && sensor.Readings.Count != 0)
                         {
                             foreach (var reading in sensor.Readings)
@@ -181,19 +180,19 @@ namespace SymeVex.ViewModels
                         {
                             double mass = 0, volume = 0, distance = 0;
 
-                            int j = vessel.DistanceSensors.Count;
+                            int sensorsWithReading = vessel.DistanceSensors.Count;
                             foreach (var vesselDistanceSensor in vessel.DistanceSensors)
                             {
-                                if (vesselDistanceSensor?.Readings == null || vesselDistanceSensor.Readings.Count <= c) { j--; continue; }
+                                if (vesselDistanceSensor?.Readings == null || vesselDistanceSensor.Readings.Count <= c) { sensorsWithReading--; continue; }
                                 mass += vesselDistanceSensor.Readings[c].Mass;
                                 volume += vesselDistanceSensor.Readings[c].Volume;
                                 distance += vesselDistanceSensor.Readings[c].Distance;
                             }
                             if (vessel.AverageDistanceSensor?.Readings[c] != null)
                             {
-                                vessel.AverageDistanceSensor.Readings[c].Mass = mass / j;
-                                vessel.AverageDistanceSensor.Readings[c].Volume = volume / j;
-                                vessel.AverageDistanceSensor.Readings[c].Distance = distance / j;
+                                vessel.AverageDistanceSensor.Readings[c].Mass = mass / sensorsWithReading;
+                                vessel.AverageDistanceSensor.Readings[c].Volume = volume / sensorsWithReading;
+                                vessel.AverageDistanceSensor.Readings[c].Distance = distance / sensorsWithReading;
                             }
                         }
 

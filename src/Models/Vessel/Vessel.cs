@@ -534,7 +534,7 @@ namespace SymeVex.Models.Vessel
                                                         FindIndex(r => r.SentDttm == vessel.FillDttm); // Check if there's a matching fill dttm
                                 if (matchingIntervalIndex != -1)
                                 {
-                                    var currentest = dayReadings[matchingIntervalIndex];
+                                    var fillReading = dayReadings[matchingIntervalIndex];
                                     var old = matchingIntervalIndex > 0 ? dayReadings[matchingIntervalIndex - 1] : null;
 
                                     switch (matchingIntervalIndex)
@@ -548,8 +548,8 @@ namespace SymeVex.Models.Vessel
                                                 }
                                                 else
                                                 {
-                                                    double currentestCalc = currentest.Mass - lastReading.Mass;
-                                                    consumptionSum += currentestCalc >= 0 ? currentestCalc : 0;
+                                                    double fillCalc = fillReading.Mass - lastReading.Mass;
+                                                    consumptionSum += fillCalc >= 0 ? fillCalc : 0;
                                                 }
 
                                                 break;
@@ -569,10 +569,10 @@ namespace SymeVex.Models.Vessel
                                                         consumptionSum += oldCalc >= 0 ? oldCalc : 0;
                                                     }
 
-                                                    if (currentest != null)
+                                                    if (fillReading != null)
                                                     {
-                                                        double currentestCalc = currentest.Mass - lastReading.Mass;
-                                                        consumptionSum += currentestCalc >= 0 ? currentestCalc : 0;
+                                                        double fillCalc = fillReading.Mass - lastReading.Mass;
+                                                        consumptionSum += fillCalc >= 0 ? fillCalc : 0;
                                                     }
                                                 }
 
@@ -620,10 +620,8 @@ namespace SymeVex.Models.Vessel
         }
         private static IEnumerable<IGrouping<DateTime, Reading>> GroupByDay(List<Reading> readings)
         {
-            IEnumerable<IGrouping<DateTime, Reading>> readingsByDays = readings
+            return readings
                     .GroupBy(r => r.SentDttm.Date);
-
-            return readingsByDays;
         }
         private static Reading SumConsumptionAndSetVesselMax(List<Reading> readings, Vessel vessel)
         {

@@ -19,15 +19,13 @@ namespace SymeVex.Services.Components
 
         public async Task<User> GetCurrentUser()
         {
-            User user = await _httpService.GetAsync<User>($"api/user/getuserbyid/{Settings.CurrentUserId}");
-            return user;
+            return await _httpService.GetAsync<User>($"api/user/getuserbyid/{Settings.CurrentUserId}");
         }
 
         public async Task<User> UpdateUser(User user)
         {
             var content = new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json");
-            var result = await _httpService.PutAsync<User>($"api/user/updateuser", content);
-            return result;
+            return await _httpService.PutAsync<User>($"api/user/updateuser", content);
         }
 
         public async void UpdateMobileLogin(string userId)

@@ -90,8 +90,8 @@ namespace SymeVex.Services.Components
                     
                     //Calculations for Vessel based on non temp cable sensors
                     CalculateVessel(vessel);
-                    //Get Fill Image Source
-                    GetFillImageSource(vessel);
+                    //Set Fill Image Source
+                    SetFillImageSource(vessel);
                     
                     //Get Temp Cable Sensors and Readings
                     vessel.TempCableSensors = GetSensorKinds(vessel, "Temperature Cable");
@@ -125,8 +125,8 @@ namespace SymeVex.Services.Components
 
             foreach (var v in displayedVessels)
             {
-                var yesterday = DateTime.Now.AddHours(-4);
-                v.VesselHealth = yesterday <= v.LastReading?.SentDttm;
+                var fourHoursAgo = DateTime.Now.AddHours(-4);
+                v.VesselHealth = fourHoursAgo <= v.LastReading?.SentDttm;
             }
 
             return displayedVessels;
@@ -134,9 +134,7 @@ namespace SymeVex.Services.Components
 
         public async Task<List<Reading>> GetVesselReadingsOnSelectedDttm(DateTime dateTime, string sensorId)
         {
-            var readings = await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselReadings/{sensorId}/{dateTime:o}");
-
-            return readings;
+            return await _httpService.GetAsync<List<Reading>>($"api/vessel/GetVesselReadings/{sensorId}/{dateTime:o}");
         }
 
         #region Calculations
@@ -434,7 +432,7 @@ namespace SymeVex.Services.Components
         }
 
         //Assign fill image for vessel card (Green, Yellow, or Red)
-        private void GetFillImageSource(Vessel vessel)
+        private void SetFillImageSource(Vessel vessel)
         {
             var vesselType = vessel.VesselType.Contains("Rectangular") ? "Rectangular" : "Cylinder";
             var fillColor = vessel.PercentFull > 75 ? "Green" : (vessel.PercentFull <= 75 && vessel.PercentFull >= 25) ? "Yellow" : vessel.PercentFull < 25 ? "Red" : null;
@@ -456,8 +454,8 @@ namespace SymeVex.Services.Components
             if ((vessel.Sensors == null || vessel.Sensors.Count == 0))
                 return hasTempCable;
 
-            var tempCableCount = vessel.Sensors.Find(s => s.SensorType.Type == "Temperature Cable");
-            hasTempCable = tempCableCount != null;
+            var tempCableSensor = vessel.Sensors.Find(s => s.SensorType.Type == "Temperature Cable");
+            hasTempCable = tempCableSensor != null;
             return hasTempCable;
         }
         #endregion
@@ -639,8 +637,7 @@ namespace SymeVex.Services.Components
                                 if (v.Sensors[0].Readings?.Count > 0)
                                 {
                                     string temp;
-                                    var TempProbeTempArea = v.CardSetting.Areas[v.CardSetting.Areas.FindIndex(a => a.Field.Contains(area.Field, StringComparison.CurrentCultureIgnoreCase))];
-                                    var vesselTempArea = area;
+                                    var vesselTempArea = v.CardSetting.Areas[v.CardSetting.Areas.FindIndex(a => a.Field.Contains(area.Field, StringComparison.CurrentCultureIgnoreCase))];
 
                                     if (vesselGroup.Vessels[0].CardSetting.MetricUnit && v.Sensors[0].Readings[0].TempUnit == "F")
                                     {
@@ -655,7 +652,7 @@ namespace SymeVex.Services.Components
                                         temp = Math.Round(v.Sensors[0].Readings[0].Temp, 0) + (v.Sensors[0].Readings[0].TempUnit == "C" ? "°C" : "°F");
                                     }
 
-                                    TempProbeTempArea.DisplayValue = vesselTempArea.DisplayValue = temp;
+                                    vesselTempArea.DisplayValue = area.DisplayValue = temp;
                                 }
                             }
                         }
@@ -664,8 +661,7 @@ namespace SymeVex.Services.Components
                             if (v.TempProbeSensor.Readings?.Count > 0)
                             {
                                 string temp;
-                                var TempProbeTempArea = v.CardSetting.Areas[v.CardSetting.Areas.FindIndex(a => a.Field.Contains(area.Field, StringComparison.CurrentCultureIgnoreCase))];
-                                var vesselTempArea = area;
+                                var vesselTempArea = v.CardSetting.Areas[v.CardSetting.Areas.FindIndex(a => a.Field.Contains(area.Field, StringComparison.CurrentCultureIgnoreCase))];
 
                                 if (v.CardSetting.MetricUnit)
                                 {
@@ -690,7 +686,7 @@ namespace SymeVex.Services.Components
                                     }
                                 }
 
-                                TempProbeTempArea.DisplayValue = vesselTempArea.DisplayValue = temp;
+                                vesselTempArea.DisplayValue = area.DisplayValue = temp;
                             }
                         }
                     }
@@ -704,12 +700,12 @@ namespace SymeVex.Services.Components
                 {
                     foreach (var vessel in vesselGroup.Vessels)
                     {
-                        var vg = GetPropertyValue(vessel, area.Field);
+                        var vesselValue = GetPropertyValue(vessel, area.Field);
 
-                        if (vg != null)
+                        if (vesselValue != null)
                         {
                             vessel.CardSetting.Areas[vessel.CardSetting.Areas.FindIndex(a => a.Field.Contains(area.Field, StringComparison.CurrentCultureIgnoreCase))]
-                                .DisplayValue = vg.ToString();
+                                .DisplayValue = vesselValue.ToString();
                         }
                     }
 
@@ -777,8 +773,8 @@ namespace SymeVex.Services.Components
 
             if (propName.Contains("."))//complex type nested
             {
-                var temp = propName.Split(new char[] { '.' }, 2);
-                return GetPropertyValue(GetPropertyValue(src, temp[0][0].ToString().ToUpper() + temp[0].Substring(1)), temp[1]);
+                var parts = propName.Split(new char[] { '.' }, 2);
+                return GetPropertyValue(GetPropertyValue(src, parts[0][0].ToString().ToUpper() + parts[0].Substring(1)), parts[1]);
             }
             else
             {

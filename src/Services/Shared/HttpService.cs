@@ -106,9 +106,7 @@ namespace SymeVex.Services.Shared
 
             var resultString = result.Content.ReadAsStringAsync().Result;
 
-            var obj = JsonConvert.DeserializeObject<TObject>(resultString);
-
-            return obj;
+            return JsonConvert.DeserializeObject<TObject>(resultString);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace SymeVex.Services.Shared
             TopOpening = vessel.TopOpening;
             SensorPosition = vessel.SensorPosition;
 
-            BottomTransitionHeight = GetBottomTranHeight(Diameter, BottomOpening, BottomConeAngle);
+            BottomTransitionHeight = GetBottomTransitionHeight(Diameter, BottomOpening, BottomConeAngle);
             TopTransitionHeight = GetTopTransitionHeight(BottomTransitionHeight, StraightWall);
             if(vessel.VesselType == "Rectangular Chute Bottom")
             {
@@ -115,18 +115,14 @@ namespace SymeVex.Services.Shared
             return sensorPosition / Math.Tan(ChuteBottomAngleInRadian);
         }
 
-        public double GetBottomTranHeight(double diameter, double bottomOpening, double bottomConeAngle)
+        public double GetBottomTransitionHeight(double diameter, double bottomOpening, double bottomConeAngle)
         {
-            double bottomTran = (diameter / 2 - bottomOpening / 2) * Math.Tan(ConvertToRadians(bottomConeAngle));
-
-            return bottomTran;
+            return (diameter / 2 - bottomOpening / 2) * Math.Tan(ConvertToRadians(bottomConeAngle));
         }
 
         public double GetTopTransitionHeight(double bottomTransitionHeight, double straightWall)
         {
-            double topTransition = bottomTransitionHeight + straightWall;
-
-            return topTransition;
+            return bottomTransitionHeight + straightWall;
         }
 
         public double ConvertToRadians(double angle)
@@ -217,9 +213,9 @@ namespace SymeVex.Services.Shared
             }
             else if (vesselType == "Vertical Cylindrical Cone Top")
             {
-                double radiusB = MaxMeasurement - StraightWall;
+                double topConeHeight = MaxMeasurement - StraightWall;
                 return CalculateVerticalCylinderVolume(CylinderRadius, StraightWall)
-                    + CalculateTruncatedConeVolume(CylinderRadius, TopOpeningRadius, radiusB);
+                    + CalculateTruncatedConeVolume(CylinderRadius, TopOpeningRadius, topConeHeight);
             }
             else if (vesselType == "Vertical Cylindrical Cone Bottom")
             {
@@ -282,8 +278,8 @@ namespace SymeVex.Services.Shared
             }
             else if (vessel.VesselType == "Rectangular")
             {
-                double radiusB = MaxMeasurement - distance;
-                volume = CalculateRectangularVolume(radiusB);
+                double materialHeight = MaxMeasurement - distance;
+                volume = CalculateRectangularVolume(materialHeight);
             }
             else if (vessel.VesselType == "Rectangular Chute Bottom")
             {
@@ -353,13 +349,13 @@ namespace SymeVex.Services.Shared
 
         public double GetRectangularChuteBottomVolume(double distance)
         {
-            double heightDistance, outletWidthLength, outletLength;
+            double heightDistance, surfaceWidth, surfaceLength;
             if (distance >= StraightWall)
             {
                 heightDistance = MaxMeasurement - distance;
-                outletWidthLength = MaterialHeightChuteWidthLength(Width, BottomOpeningWidth, heightDistance, BottomChuteHeight);
-                outletLength = MaterialHeightChuteWidthLength(Length, BottomOpeningLength, heightDistance, BottomChuteHeight);
-                return CalculateTruncatedPyramidVolume(outletLength, outletWidthLength, BottomOpeningLength, BottomOpeningWidth, heightDistance);
+                surfaceWidth = MaterialHeightChuteWidthLength(Width, BottomOpeningWidth, heightDistance, BottomChuteHeight);
+                surfaceLength = MaterialHeightChuteWidthLength(Length, BottomOpeningLength, heightDistance, BottomChuteHeight);
+                return CalculateTruncatedPyramidVolume(surfaceLength, surfaceWidth, BottomOpeningLength, BottomOpeningWidth, heightDistance);
             }
             else
             {
@@ -414,12 +410,12 @@ namespace SymeVex.Services.Shared
                     return 0;
                 }
 
-                double calculatedVolume;
+                double candidateDistance;
                 double lowerOuterCalculatedVolume;
                 for (int i = 0; i < MaxMeasurement; i++)
                 {
-                    calculatedVolume = i;
-                    double outerVolume = CalculateVesselVolume(calculatedVolume, vessel);
+                    candidateDistance = i;
+                    double outerVolume = CalculateVesselVolume(candidateDistance, vessel);
 
                     lowerOuterCalculatedVolume = CalculateVesselVolume(i + 1, vessel);
 
@@ -427,8 +423,8 @@ namespace SymeVex.Services.Shared
                     {
                         for (int j = 0; j < 10; j++)
                         {
-                            calculatedVolume = i + j / 10.0;
-                            double innerVolume = CalculateVesselVolume(calculatedVolume, vessel);
+                            candidateDistance = i + j / 10.0;
+                            double innerVolume = CalculateVesselVolume(candidateDistance, vessel);
 
                             lowerOuterCalculatedVolume = CalculateVesselVolume(i + (j + 1) / 10.0, vessel);
 
@@ -436,9 +432,9 @@ namespace SymeVex.Services.Shared
                             {
                                 for (int k = 0; k <= 10; k++)
                                 {
-                                    calculatedVolume = (i + j / 10.0) + (k / 100.0);
+                                    candidateDistance = (i + j / 10.0) + (k / 100.0);
 
-                                    if (CalculateVesselVolume(calculatedVolume, vessel) - targetMass < 0.5)
+                                    if (CalculateVesselVolume(candidateDistance, vessel) - targetMass < 0.5)
                                     {
                                         targetMeasurement = i + j / 10.0 + k / 100.0;
                                         return targetMeasurement;

@@ -82,11 +82,11 @@ namespace SymeVex.Services.Shared
             await RegisterDeviceAsync(tags);
         }
 
-        async Task SendAsync<T>(HttpMethod requestType, string requestUri, T obj)
+        async Task SendAsync<T>(HttpMethod requestType, string requestUri, T payload)
         {
             // Serialization is done in an asynchronous task to avoid blocking the main thread.
             string serializedContent = null;
-            await Task.Run(() => serializedContent = JsonConvert.SerializeObject(obj)).ConfigureAwait(false);
+            await Task.Run(() => serializedContent = JsonConvert.SerializeObject(payload)).ConfigureAwait(false);
 
             await SendAsync(requestType, requestUri, serializedContent);
         }
