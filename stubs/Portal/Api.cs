@@ -7,7 +7,7 @@ using static Portal.PortalData;
 namespace Portal;
 
 /// <summary>
-/// Every endpoint the app calls (shared/gaps.md §7). Each needs an access token issued by <see cref="Auth"/> (401 otherwise).
+/// Every endpoint the app calls. Each needs an access token issued by <see cref="Auth"/> (401 otherwise).
 /// Answers are built from data.json: ids become the objects they name (siteId → site, materialId → material, ownerId →
 /// vesselOwner/siteOwner), readings get SentDttm = now − ageHours, and every list the app walks is [] rather than null.
 /// Changes (user, mobile login, read marks, Quick View settings, installations, reading requests) last until restart.
