@@ -612,7 +612,7 @@ namespace SymeVex.Models.Vessel
             {
                 readingsGroupedByDays.ForEach(group =>
                 {
-                    consumptionReadings.Add(SumConsumptionAndSetVesselMax(group.ToList(), vessel));
+                    consumptionReadings.Add(SumDayConsumption(group.ToList(), vessel));
                 });
             }
             vessel.MaxConsumption = consumptionReadings.Max(r => r.ConsumedMass);
@@ -623,7 +623,7 @@ namespace SymeVex.Models.Vessel
             return readings
                     .GroupBy(r => r.SentDttm.Date);
         }
-        private static Reading SumConsumptionAndSetVesselMax(List<Reading> readings, Vessel vessel)
+        private static Reading SumDayConsumption(List<Reading> readings, Vessel vessel)
         {
             return SumConsumption(readings);
         }
